@@ -51,6 +51,10 @@ public class Aim : MonoBehaviour {
 		mControl = GetComponent<Control>();
 		// Uses the second AudioSource, so the object needs at least two.
 		mAudiosource = GetComponents<AudioSource>()[1];
+		for (int i = 0; i < BotsRenderers.Length; i++) {
+			BotsRenderers[i] = TheGameManager.AirplanesComponents[i + 1].VisiblePartRenderer;
+			BotsBodys[i] = TheGameManager.AirplanesComponents[i + 1].GetComponent<Rigidbody>();
+		}
 		// Scales 110 px on a 1334 px tall screen to the real height. For example, a 667 px screen
 		// gives 55.
 		AIM_SCREEN_DISTANCE = 110f * (Screen.height / 1334f);

@@ -12,7 +12,7 @@ public class GameManager : MonoBehaviour
 {
     internal static NativeShare TheNativeShare;
     public MapType CurrentMapType = MapType.CITY;
-    public enum MapType { CITY, KIDSROOM, FOREST};
+    public enum MapType { CITY, KIDSROOM, FOREST, CASTLE};
 
     public DateTime CurrentDateTime = DateTime.MinValue;
 

@@ -302,7 +302,7 @@ public class OldRockets : MonoBehaviour
                     // balance.
                     PlayerPrefs.SetInt("Dollars", GameManager.Final_Dollars -= Rocket_Prices[currentSelectedRocketNumber - 1]);
 
-                    TheGameManager.OnEverythingBuyed();
+                    TheGameManager.OnEverythingBuyed(false, false);
 
                     // Re-reads prefs to recolor tiles and frames after the purchase.
                     Initialize();

@@ -1,0 +1,34 @@
+// Stand-in for the maker's own SDK (promotion controller, GDPR consent dialog; namespaces Telbetor
+// and com.telbetor.neutral). Not its code: there is no consent dialog here, so the stand-in
+// answers at once as a player who declines would (GDPR=0, GDPR_SET=1), and every country counts
+// as a GDPR country.
+using UnityEngine;
+
+public static class TelbetorPromotionController
+{
+    /// <summary>True once the ad-free purchase is known.</summary>
+    public static bool noAds;
+}
+
+namespace Telbetor
+{
+    public static class TelbetorPromo
+    {
+        public static bool IsInGDPRCountry() => true;
+
+        public static void ShowGDPR() => com.telbetor.neutral.ConsentDialog.Show();
+    }
+}
+
+namespace com.telbetor.neutral
+{
+    public static class ConsentDialog
+    {
+        public static void Show()
+        {
+            Debug.Log("[Telbetor] GDPR consent asked: declined");
+            PlayerPrefs.SetInt("GDPR", 0);
+            PlayerPrefs.SetInt("GDPR_SET", 1);
+        }
+    }
+}

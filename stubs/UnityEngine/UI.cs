@@ -1,0 +1,99 @@
+// Stand-in for Unity's UI (UnityEngine.UI), events (UnityEngine.Events) and event system
+// namespace. Not Unity's code. Nothing is drawn: components keep the state the scripts set, and
+// the host's "show" command prints the active texts.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public class UnityEvent
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) => listeners.Add(call);
+        public void RemoveListener(UnityAction call) => listeners.Remove(call);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke() { foreach (UnityAction l in listeners.ToArray()) l(); }
+    }
+
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
+        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
+        public void RemoveAllListeners() => listeners.Clear();
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : Behaviour { }
+    public class EventSystem : UIBehaviour { }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    using UnityEngine.EventSystems;
+
+    public class Graphic : UIBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public RectTransform rectTransform => (RectTransform)transform;
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public Type type { get; set; }
+        public bool preserveAspect { get; set; }
+        public void SetNativeSize() { }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text { get; set; } = "";
+        public int fontSize { get; set; } = 14;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+    }
+
+    public class InputField : Selectable
+    {
+        public class SubmitEvent : UnityEvent<string> { }
+        public class OnChangeEvent : UnityEvent<string> { }
+        public Text textComponent { get; set; }
+        public string text { get; set; } = "";
+        public int characterLimit { get; set; }
+        public SubmitEvent onEndEdit { get; } = new SubmitEvent();
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public float matchWidthOrHeight { get; set; }
+    }
+
+    public class Canvas : Behaviour { }
+}
