@@ -55,6 +55,9 @@ namespace UnityEngine
             Input.Reset();
             Screen.SetResolution(750, 1334, false);
             Application.targetFrameRate = -1;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Application.OpenedURLs.Clear();
+            AudioListener.volume = 1f;
         }
 
         public static void Run(float seconds)
@@ -149,6 +152,7 @@ namespace UnityEngine
                 if (result is IEnumerator routine) StartRoutine(target, routine);
             }
             catch (TargetInvocationException e) { Report(e.InnerException); }
+            catch (ArgumentException e) { Report(e); }
             return true;
         }
 
