@@ -1,5 +1,8 @@
 // The host: registers the scene builders, loads scene 0, runs frames and turns the commands read
-// from standard input (one a line) into what a player and the device do. See README for the list.
+// from standard input (one a line) into what a player and the device do: wait S, tap OBJECT METHOD
+// [ARG], edit OBJECT TEXT, press X Y, drag X Y, release, pause, resume, show, prefs, quit. A tap or
+// an edit is handled within a frame, which then runs; show prints the active, enabled, non-empty
+// texts as "name: text".
 using System;
 using System.Globalization;
 using System.Linq;
