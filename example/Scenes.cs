@@ -82,6 +82,7 @@ public static class Scenes
         gm.RocketMeshes = new Mesh[9];
         gm.RocketMaterials = new Material[9];
         G("RewardVideoAdapter", null, typeof(RewardVideoAdapter));
+        G("TelbetorPromotionController", null, typeof(TelbetorPromotionController));
 
         // ---- Bullets, rockets, bots with their name labels, spawn points.
         var bullets = Pool("BulletPool", false, 20);

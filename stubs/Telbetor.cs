@@ -1,13 +1,27 @@
 // Stand-in for the maker's own SDK (promotion controller, GDPR consent dialog; namespaces Telbetor
 // and com.telbetor.neutral). Not its code: there is no consent dialog here, so the stand-in
 // answers at once as a player who declines would (GDPR=0, GDPR_SET=1), and every country counts
-// as a GDPR country.
+// as a GDPR country. There is no promotion server either: the controller's request for a promotion
+// fails after its time-out and it reports the promotion finished to the map's GameManager.
 using UnityEngine;
 
-public static class TelbetorPromotionController
+public class TelbetorPromotionController : MonoBehaviour
 {
+    const float REQUEST_TIMEOUT = 3f;
+
     /// <summary>True once the ad-free purchase is known.</summary>
     public static bool noAds;
+
+    void Start()
+    {
+        Invoke("OnRequestFailed", REQUEST_TIMEOUT);
+    }
+
+    void OnRequestFailed()
+    {
+        Debug.Log("[Telbetor] no promotion");
+        FindObjectOfType<GameManager>().OnTelbetorPromoFinished();
+    }
 }
 
 namespace Telbetor
