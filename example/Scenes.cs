@@ -246,6 +246,14 @@ public static class Scenes
         ms.Main_Menu_Animator = mm;
         ms.Black_Screen_Animator = black;
         G("FlagChoice", settings, typeof(Image), typeof(AudioSource), typeof(FlagChoice));
+        // The codeless IAP button on the no-ads button, its completed purchase wired to the settings.
+        var noAds = ms.NoAdsIAPButton = C<Button>("NoAdsIAPButton", settings, typeof(Image), typeof(UnityEngine.Purchasing.IAPButton));
+        ms.NoAdsImage = noAds.GetComponent<Image>();
+        ms.NoAdsShiny = G("NoAdsShiny", noAds);
+        ms.GrayButtonColor = new Color(.5f, .5f, .5f, 1);
+        var iap = noAds.GetComponent<UnityEngine.Purchasing.IAPButton>();
+        iap.productId = "com.example.pilotmaster.noads";
+        iap.onPurchaseComplete.AddListener(ms.OnPurchaseCompleted);
 
         var missions = gm.Missions = G("Missions", cv, typeof(Animator), typeof(AudioSource), typeof(DisableAfterAnim), typeof(Missions)).Off();
         missions.GetComponent<Animator>().AddClip(null, .5f, "OnShowed");

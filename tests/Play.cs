@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -48,15 +49,23 @@ static class Play
         return Game;
     }
 
+    /// <summary>
+    /// The scripts' static fields as a new process has them, read before any script runs. A static
+    /// constructor runs once per process (invoking it again does nothing), so its values are kept.
+    /// </summary>
+    static readonly (FieldInfo field, object value)[] initialStatics = typeof(GameManager).Assembly.GetTypes()
+        .Where(t => t.Namespace == null && !t.IsGenericTypeDefinition && !t.Name.Contains("<"))
+        .SelectMany(t =>
+        {
+            RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+            return t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly);
+        })
+        .Select(f => (f, f.GetValue(null))).ToArray();
+
     /// <summary>A new process: the scripts' static fields back to their initial values.</summary>
     static void ResetStatics()
     {
-        foreach (Type type in typeof(GameManager).Assembly.GetTypes().Where(t => t.Namespace == null && !t.IsGenericTypeDefinition && !t.Name.Contains("<")))
-        {
-            foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+        foreach (var (field, value) in initialStatics) field.SetValue(null, value);
         IronSource.Agent.Reset();
     }
 
