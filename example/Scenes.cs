@@ -230,6 +230,7 @@ public static class Scenes
         planes.PlayerAirplane = vis.transform;
         planes.PlayerBodyMeshRenderer = bodies;
         planes.PlayerPropellerMeshRenderer = props;
+        planes.PlaneMaterials = new Material[11];
         planes.Main_Menu_Animator = rocketShop.Main_Menu_Animator = mm;
         planes.Black_Screen_Animator = rocketShop.Black_Screen_Animator = black;
         var old = G("OldRockets", sc, typeof(Animator), typeof(AudioSource), typeof(OldRockets)).Off().GetComponent<OldRockets>();
