@@ -35,19 +35,20 @@ public class ShopTests
     }
 
     [Theory]
-    [InlineData("SpeedLvl", "Speed", 0, 41, 1000000, "Lv Max", 41, 1000000)]
-    [InlineData("RespawnSpeedLvl", "Respawn_Speed", 1, 4, 12000, "12,000$", 5, 0)]
-    [InlineData("RocketFrequencyLvl", "Rocket_Frequency", 2, 5, 14999, "15,000$", 5, 14999)]
-    [InlineData("DefenseLvl", "Defense", 3, 1, 200000, "200,000$", 2, 0)]
-    [InlineData("DefenseLvl", "Defense", 3, 2, 399999, "400,000$", 2, 399999)]
-    [InlineData("DefenseLvl", "Defense", 3, 3, 1000000, "Lv Max", 3, 1000000)]
-    public void UpgradeChargesTheShownPriceAndIgnoresTapsWhenGreyOrMaxed(string key, string button, int index, int level, int dollars, string price, int levelAfter, int dollarsAfter)
+    [InlineData("SpeedLvl", "Speed", 0, 41, 1000000, "Lv Max", 41, 1000000, "+80%")]
+    [InlineData("RespawnSpeedLvl", "Respawn_Speed", 1, 4, 12000, "12,000$", 5, 0, "+10%")]
+    [InlineData("RocketFrequencyLvl", "Rocket_Frequency", 2, 5, 14999, "15,000$", 5, 14999, "+4%")]
+    [InlineData("DefenseLvl", "Defense", 3, 1, 200000, "200,000$", 2, 0, "+1 Shield")]
+    [InlineData("DefenseLvl", "Defense", 3, 2, 399999, "400,000$", 2, 399999, "+1 Shield")]
+    [InlineData("DefenseLvl", "Defense", 3, 3, 1000000, "Lv Max", 3, 1000000, "+2 Shield")]
+    public void UpgradeChargesTheShownPriceAndIgnoresTapsWhenGreyOrMaxed(string key, string button, int index, int level, int dollars, string price, int levelAfter, int dollarsAfter, string increase)
     {
         Play.Fresh(3f, ("Dollars", dollars), (key, level));
         Assert.Equal(price, Upgrades.PricesTexts[index].text);
         Play.Do("tap UpgradesShop OnPointerUp " + button);
         Assert.Equal((levelAfter, dollarsAfter), (PlayerPrefs.GetInt(key), Dollars));
         Assert.Equal("Lv" + levelAfter, Upgrades.LvlTexts[index].text);
+        Assert.Equal(increase, Upgrades.IncreaseTexts[2 * index].text);
         Assert.Empty(Host.Errors);
     }
 
@@ -201,6 +202,9 @@ public class ShopTests
 
         Play.Do("tap PlanesShop OnPointerUp ARROW_BACK", "wait 1");
         Assert.False(Play.Active("PlanesShop"));
+        Play.Do("tap UpgradesShop OnPointerUp Speed", "tap GameManager OnButtonClicked Shop", "wait 0.6");
+        Assert.True(Play.Active("Rockets_Content"));
+        Assert.Equal("1,000", Play.Text("ShopDollars"));
         Assert.Empty(Host.Errors);
     }
 

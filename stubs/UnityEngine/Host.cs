@@ -211,9 +211,9 @@ namespace UnityEngine
             else if (b is Animator anim && !anim.enabled) anim.Rebind();
         }
 
-        static IEnumerable<GameObject> ActiveSubtree(GameObject go)
+        static IEnumerable<GameObject> ActiveSubtree(GameObject go, bool root = false)
         {
-            if (!go.activeSelf) yield break;
+            if (!go.activeSelf && !root) yield break;
             yield return go;
             foreach (Transform child in go.transform.children.ToArray())
                 foreach (GameObject g in ActiveSubtree(child.gameObject)) yield return g;
@@ -238,7 +238,8 @@ namespace UnityEngine
         internal static void Deactivated(GameObject go)
         {
             if (building) return;
-            foreach (GameObject g in ActiveSubtree(go).ToList())
+            // go itself is already inactive here; it and its active children were live until now.
+            foreach (GameObject g in ActiveSubtree(go, true).ToList())
                 foreach (Component c in g.components.ToArray())
                 {
                     if (c is MonoBehaviour mb) { Disable(mb); StopRoutine(mb, null, null); }
