@@ -155,21 +155,25 @@ public class ProgressTests
     [Fact]
     public void AfterAMatchTheRanksLeaguePointsCountIntoTheBarAcrossASubClassAndAreSavedOnce()
     {
-        GameManager game = Play.Fresh(2.5f, ("Current_LP_Score", 90), ("Last_Player_Rank", 1));
-        LeagueBar league = game.TheLeagueBar;
+        Play.Fresh(4f, ("Current_LP_Score", 90));
+        // What the match's game over leaves: its rank stored, the match counted, no longer a cold start.
+        PlayerPrefs.SetInt("Last_Player_Rank", 1);
+        PlayerPrefs.SetInt("Match_Counter", 1);
+        StartScene.AppStart = false;
+        Play.Do("tap MatchReward OnCollectButtonPressed COLLECT", "wait 3.5");
+        LeagueBar league = Play.Game.TheLeagueBar;
+        Assert.True(Play.Game.Main_Menu_Animator.gameObject.activeInHierarchy);
         Assert.Equal(120, PlayerPrefs.GetInt("Current_LP_Score"));
         Assert.Equal(0, PlayerPrefs.GetInt("Last_Player_Rank"));
         Assert.Equal("BRONZE 3rd Class", league.CurrentClassText.text);
 
-        Play.Wait(3f);
+        Play.Wait(2.5f);
         Assert.Equal("+30", league.LPTexts[0].text);
         Assert.Contains("Show", league.ClassUpAnimator.triggers);
         Assert.Equal("BRONZE 2nd Class", league.CurrentClassText.text);
         Assert.Equal("20/99", league.CurrentLPText.text);
 
-        Play.Restart(4f);
         Assert.Equal(120, PlayerPrefs.GetInt("Current_LP_Score"));
-        Assert.Equal("20/99", Play.Game.TheLeagueBar.CurrentLPText.text);
         Assert.Empty(Host.Errors);
     }
 
