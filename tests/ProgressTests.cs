@@ -8,6 +8,9 @@ public class ProgressTests
 {
     static string Date(double days) => DateTime.Now.AddDays(days).ToString("yyyyMMddHHmm");
 
+    /// <summary>Days from now to the stored end date of a mission slot.</summary>
+    static double DaysLeft(string key) => (DateTime.ParseExact(PlayerPrefs.GetString(key), "yyyyMMddHHmm", null) - DateTime.Now).TotalDays;
+
     /// <summary>Missions set on an earlier start: the starter types, every period running; later pairs override.</summary>
     static (string, object)[] Missions(params (string, object)[] prefs) => new (string, object)[]
     {
@@ -105,7 +108,7 @@ public class ProgressTests
         {
             Assert.Equal(0, PlayerPrefs.GetInt(value));
             Assert.Equal(0, PlayerPrefs.GetInt(finished));
-            Assert.Equal(Date(days).Substring(0, 8), PlayerPrefs.GetString(date).Substring(0, 8));
+            Assert.InRange(DaysLeft(date), days - 0.002, days);
         }
         Assert.EndsWith(": 0/" + new[] { 70, 10, 70, 18, 7, 25, 200, 12, 35, 9, 11, 20 }[PlayerPrefs.GetInt("DailyMission2Type")], Play.Text("MissionTexts_1"));
         Assert.StartsWith("29d 23h 59m", Play.Text("TimerTexts_3"));
@@ -144,7 +147,7 @@ public class ProgressTests
         Play.Do("tap Missions OnPointerUp RECHARGE_MISSIONS_1", "wait 1.5");
         Assert.Equal(0, PlayerPrefs.GetInt("DailyMission1_Value"));
         Assert.Equal(0, PlayerPrefs.GetInt("Daily1Finished"));
-        Assert.Equal(Date(1).Substring(0, 8), PlayerPrefs.GetString("NextDailyDate1").Substring(0, 8));
+        Assert.InRange(DaysLeft("NextDailyDate1"), 0.998, 1);
         Assert.False(missions.Hooks[0].activeSelf);
         Assert.False(missions.RechargeButtons[0].gameObject.activeSelf);
         Assert.True(Play.Active("MissionTexts_0"));
