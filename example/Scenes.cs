@@ -208,6 +208,7 @@ public static class Scenes
         G("Sound", mm, typeof(Image), typeof(AudioSource), typeof(Sound));
         G("Haptic", mm, typeof(Haptic));
         var nameField = gm.NameField = C<InputField>("Playername", mm);
+        nameField.textComponent = T("PlayernameText", nameField);
         nameField.onEndEdit.AddListener(_ => gm.OnPlayerNameChanged());
         var social = G("LikeFollow", mm, typeof(LikeFollow)).GetComponent<LikeFollow>();
 

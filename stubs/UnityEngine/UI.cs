@@ -83,8 +83,10 @@ namespace UnityEngine.UI
     {
         public class SubmitEvent : UnityEvent<string> { }
         public class OnChangeEvent : UnityEvent<string> { }
+        string value = "";
         public Text textComponent { get; set; }
-        public string text { get; set; } = "";
+        /// <summary>The typed text, shown by the field's text component.</summary>
+        public string text { get => value; set { this.value = value; if (textComponent != null) textComponent.text = value; } }
         public int characterLimit { get; set; }
         public SubmitEvent onEndEdit { get; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
