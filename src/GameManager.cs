@@ -1422,7 +1422,7 @@ public class GameManager : MonoBehaviour
     #region OnGameOver
     void OnGameOver()
     {
-        UpdateBotLiveScores(false);
+        UpdateBotLiveScores(true);
 
         gameAlive = false;
 
