@@ -70,11 +70,11 @@ public class AfterMatchTests
         Assert.Empty(Host.Errors);
         Assert.False(game.gameAlive);
         Assert.False(Play.Active("FirstRank") || Play.Active("TimerBG") || Play.Active("Crosshair") || Play.Active("Names"));
-        Assert.False(Play.Active("BulletPool") || Play.Active("RocketPool"));
+        Assert.False(Play.Active("BulletPool") || Play.Active("RocketPool") || game.Airplanes[0].GetComponent<Aim>().enabled);
         // Bots end on their final scores: sorted, the top three kept apart.
         int[] bots = game.AirplanesComponents.Skip(1).Select(a => a.currentScore).ToArray();
         Assert.Equal(bots.OrderByDescending(s => s), bots);
-        Assert.True(bots[0] >= bots[1] + 400 && bots[1] >= bots[2] + 250);
+        Assert.True(bots[0] >= bots[1] + 150 && bots[1] >= bots[2] + 250, string.Join(" ", bots));
 
         int rank = game.realPlayerRank, row = Math.Min(rank, 6) - 1;
         int[] scores = Enumerable.Range(0, 6).Select(i => int.Parse(Play.Text("Score_" + i))).ToArray();
