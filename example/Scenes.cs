@@ -208,6 +208,7 @@ public static class Scenes
         G("Sound", mm, typeof(Image), typeof(AudioSource), typeof(Sound));
         G("Haptic", mm, typeof(Haptic));
         var nameField = gm.NameField = C<InputField>("Playername", mm);
+        nameField.textComponent = T("PlayernameText", nameField);
         nameField.onEndEdit.AddListener(_ => gm.OnPlayerNameChanged());
         var social = G("LikeFollow", mm, typeof(LikeFollow)).GetComponent<LikeFollow>();
 
@@ -231,6 +232,7 @@ public static class Scenes
         planes.PlayerAirplane = vis.transform;
         planes.PlayerBodyMeshRenderer = bodies;
         planes.PlayerPropellerMeshRenderer = props;
+        planes.PlaneMaterials = new Material[11];
         planes.Main_Menu_Animator = rocketShop.Main_Menu_Animator = mm;
         planes.Black_Screen_Animator = rocketShop.Black_Screen_Animator = black;
         var old = G("OldRockets", sc, typeof(Animator), typeof(AudioSource), typeof(OldRockets)).Off().GetComponent<OldRockets>();
