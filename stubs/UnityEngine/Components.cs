@@ -269,6 +269,7 @@ namespace UnityEngine
     /// tested by world bounds; a pair counts when at least one side has a Rigidbody and they are
     /// not on the same one. Trigger pairs get OnTriggerEnter/OnTriggerExit, solid pairs
     /// OnCollisionEnter/OnCollisionExit, sent to the collider's object and its Rigidbody's object.
+    /// As in Unity, a collider disabled, deactivated or destroyed while touching sends no exit.
     /// </summary>
     public static class Physics
     {
@@ -293,7 +294,7 @@ namespace UnityEngine
             var old = touching;
             touching = now;
             foreach (var pair in now) if (!old.Contains(pair)) Send(pair, true);
-            foreach (var pair in old) if (!now.Contains(pair)) Send(pair, false);
+            foreach (var pair in old) if (!now.Contains(pair) && box.ContainsKey(pair.Item1) && box.ContainsKey(pair.Item2)) Send(pair, false);
         }
 
         static bool Overlap(Collider a, Collider b, Bounds ba, Bounds bb)
