@@ -138,8 +138,8 @@ public static class Scenes
 
         // ---- The map: airspace, ground, roof, buildings, walls, rings, vehicles with car rings.
         Box("Airspace", null, new Vector3(0, h, 0), new Vector3(2 * E, r - g + 80, 2 * E), true).tag = "Airspace";
-        Box("Ground", null, new Vector3(0, g - 8, 0), new Vector3(4 * E, 20, 4 * E), true).tag = "Ground";
-        Box("Roof", null, new Vector3(0, r + 8, 0), new Vector3(4 * E, 20, 4 * E), true).tag = "Roof";
+        Box("Ground", null, new Vector3(0, g - 10, 0), new Vector3(4 * E, 20, 4 * E), true).tag = "Ground";
+        Box("Roof", null, new Vector3(0, r + 10, 0), new Vector3(4 * E, 20, 4 * E), true).tag = "Roof";
         for (int i = 0; i < 8; i++)
         {
             float tall = i < 4 ? h + 6 : r;
