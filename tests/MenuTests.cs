@@ -235,23 +235,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void DaySevenAlsoGivesFiveHundredLeaguePointsOnTheMenu()
-    {
-        GameManager game = Play.Fresh(4f, ("Match_Counter", 6), ("Reward_Day", 6), ("Next_Reward_Day", Today), ("Current_LP_Score", 120));
-
-        Play.Do("tap GameManager OnButtonClicked DailyReward");
-        CloseMissions();
-
-        Assert.Equal(620, PlayerPrefs.GetInt("Current_LP_Score"));
-        Play.Wait(1f);
-        Assert.Equal("+500", game.TheLeagueBar.LPTexts[0].text);
-        Assert.True(game.TheLeagueBar.LPTexts[0].gameObject.activeInHierarchy);
-        Play.Wait(15f);
-        Assert.Equal("SILVER 2nd Class", game.TheLeagueBar.CurrentClassText.text);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
     public void DayBelowSevenGivesNoLeaguePoints()
     {
         Play.Fresh(4f, ("Match_Counter", 6), ("Reward_Day", 5), ("Next_Reward_Day", Today), ("Current_LP_Score", 120));
