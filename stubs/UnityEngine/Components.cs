@@ -287,7 +287,7 @@ namespace UnityEngine
             foreach (Collider a in moving)
                 foreach (Collider b in live)
                 {
-                    if (a == b || (bodies[b] != null && b.GetInstanceID() < a.GetInstanceID() && moving.Contains(b))) continue;
+                    if (a == b || (bodies[b] != null && b.GetInstanceID() < a.GetInstanceID())) continue;
                     if (bodies[b] == bodies[a] && bodies[a] != null) continue;
                     if (Overlap(a, b, box[a], box[b])) now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                 }
