@@ -26,7 +26,7 @@ public class IronSource
             return;
         }
         SetRewardedVideoAvailable(false);
-        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement("DefaultRewardedVideo", "Virtual Item", 1));
+        IronSourceEvents.onRewardedVideoAdRewardedEvent?.Invoke(new IronSourcePlacement());
         IronSourceEvents.onRewardedVideoAdClosedEvent?.Invoke();
     }
 
@@ -74,20 +74,10 @@ public static class IronSourceEvents
 
 public class IronSourceError
 {
-    readonly int code;
-    readonly string description;
-    public IronSourceError(int errorCode, string errorDescription) { code = errorCode; description = errorDescription; }
-    public int getCode() => code;
-    public string getDescription() => description;
+    public IronSourceError(int errorCode, string errorDescription) => Debug.Log("[IronSource] error " + errorCode + ": " + errorDescription);
 }
 
-public class IronSourcePlacement
-{
-    readonly string placementName, rewardName;
-    readonly int rewardAmount;
-    public IronSourcePlacement(string placementName, string rewardName, int rewardAmount) { this.placementName = placementName; this.rewardName = rewardName; this.rewardAmount = rewardAmount; }
-    public string getPlacementName() => placementName;
-}
+public class IronSourcePlacement { }
 
 public class IronSourceBannerSize
 {

@@ -18,7 +18,6 @@ namespace UnityEngine
     }
 
     public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class Sprite : Object { }
     public class AudioClip : Object { public float length { get; set; } }
     public class Mesh : Object { public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one); }
@@ -45,7 +44,6 @@ namespace UnityEngine
             }
             set { shared = value; ownCopy = true; }
         }
-        public Material[] sharedMaterials { get => new[] { shared }; set => sharedMaterial = value.Length > 0 ? value[0] : null; }
 
         /// <summary>Enabled, active, and its position projects inside the screen in front of the main camera.</summary>
         public bool isVisible
@@ -61,7 +59,6 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class TrailRenderer : Renderer
     {
@@ -75,7 +72,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
         public bool enableEmission { get; set; } = true;
         public int playCount { get; private set; }
         public void Play() { isPlaying = true; playCount++; }
@@ -92,12 +88,10 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float spatialBlend { get; set; }
         public int playCount { get; private set; }
         public void Play() { isPlaying = true; playCount++; }
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => playCount++;
     }
 
@@ -132,10 +126,6 @@ namespace UnityEngine
         }
 
         internal void PlayDefault() => Play("");
-        public void ResetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetFloat(string name, float value) { }
-        public void SetInteger(string name, int value) { }
 
         public void Rebind()
         {
@@ -144,15 +134,12 @@ namespace UnityEngine
         }
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     /// <summary>Pinhole camera: projects world points onto the screen from its transform and vertical fieldOfView.</summary>
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
         public static Camera main => Host.cameras.FirstOrDefault(c => c != null && c.enabled && c.gameObject.activeInHierarchy && c.tag == "MainCamera");
 
@@ -170,11 +157,7 @@ namespace UnityEngine
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
-        public void MovePosition(Vector3 p) => position = p;
-        public void MoveRotation(Quaternion r) => rotation = r;
     }
 
     public class Collider : Component

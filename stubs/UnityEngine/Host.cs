@@ -93,7 +93,6 @@ namespace UnityEngine
                 Time.fixedTime += Time.fixedDeltaTime;
                 ForEachLive("FixedUpdate");
                 Physics.Simulate();
-                RunRoutines(typeof(WaitForFixedUpdate));
             }
             Time.deltaTime = dt;
             Time.time += dt;
@@ -442,10 +441,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
         public static float fixedTime { get; internal set; }
-        public static float timeSinceLevelLoad => time;
-        public static float unscaledDeltaTime => deltaTime;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         internal static void Reset() { time = 0; fixedTime = 0; frameCount = 0; deltaTime = 1f / 60f; }
     }
@@ -459,7 +454,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static int touchCount => held ? 1 : 0;
 
         internal static void Feed(Vector3 position, bool pressed) { fedPosition = position; held = pressed; }
         internal static void BeginFrame()
@@ -477,32 +471,25 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 750;
         public static int height { get; private set; } = 1334;
-        public static float dpi => 326f;
         public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
     }
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
         /// <summary>Stand-in: online unless a test says otherwise.</summary>
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static bool isEditor => false;
         public static readonly List<string> OpenedURLs = new List<string>();
         /// <summary>No browser or store here: the address is logged and kept.</summary>
         public static void OpenURL(string url) { OpenedURLs.Add(url); Debug.Log("OpenURL " + url); }
-        public static void Quit() => Host.Quit();
     }
 
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
     }
 
     /// <summary>
@@ -527,8 +514,7 @@ namespace UnityEngine
                         string[] f = line.Split('\t');
                         if (f.Length < 3) continue;
                         string v = Uri.UnescapeDataString(f[2]);
-                        values[Uri.UnescapeDataString(f[0])] = f[1] == "int" ? int.Parse(v, CultureInfo.InvariantCulture)
-                            : f[1] == "float" ? float.Parse(v, CultureInfo.InvariantCulture) : (object)v;
+                        values[Uri.UnescapeDataString(f[0])] = f[1] == "int" ? int.Parse(v, CultureInfo.InvariantCulture) : (object)v;
                     }
                 return values;
             }
@@ -536,12 +522,9 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static void SetInt(string key, int value) => Values[key] = value;
-        public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static void SetFloat(string key, float value) => Values[key] = value;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
         /// <summary>Drops what is in memory and reads the file again, as a new start of the app does.</summary>
         public static void Reload() => values = null;
@@ -549,7 +532,7 @@ namespace UnityEngine
         public static void Save()
         {
             var lines = Values.OrderBy(kv => kv.Key, StringComparer.Ordinal).Select(kv =>
-                Uri.EscapeDataString(kv.Key) + "\t" + (kv.Value is int ? "int" : kv.Value is float ? "float" : "string") + "\t" +
+                Uri.EscapeDataString(kv.Key) + "\t" + (kv.Value is int ? "int" : "string") + "\t" +
                 Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture)));
             File.WriteAllLines(Path, lines);
         }

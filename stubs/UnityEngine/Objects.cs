@@ -32,7 +32,6 @@ namespace UnityEngine
 
         /// <summary>Destroys the object at the end of the frame (or after t seconds).</summary>
         public static void Destroy(Object obj, float t = 0f) => Host.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => Host.DestroyNow(obj);
 
         public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Host.FindAll<T>(includeInactive).ToArray();
         public static T FindObjectOfType<T>() where T : Object { var all = Host.FindAll<T>(false); return all.Count > 0 ? all[0] : null; }
@@ -198,13 +197,10 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Host.StopRoutine(this, null, routine);
         public void StopAllCoroutines() => Host.StopRoutine(this, null, null);
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class HideInInspector : Attribute { }
     public sealed class SerializeField : Attribute { }
-    public sealed class Header : Attribute { public Header(string header) { } }
-    public sealed class Tooltip : Attribute { public Tooltip(string tooltip) { } }
     public sealed class Range : Attribute { public Range(float min, float max) { } }
 
     public class Transform : Component, IEnumerable
@@ -235,10 +231,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
         public void SetSiblingIndex(int index) { if (parentTransform == null) return; parentTransform.children.Remove(this); parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this); }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
@@ -295,7 +288,6 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
         }
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         /// <summary>Moves in the object's own axes (Space.Self).</summary>
@@ -305,8 +297,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
-        public void LookAt(Transform target) => LookAt(target.position);
     }
 
     /// <summary>
@@ -316,12 +306,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 offsetMax { get; set; }
-        public Vector2 offsetMin { get; set; }
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
     }
 
     public class Coroutine
@@ -341,5 +326,4 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction l in listeners.ToArray()) l(); }
     }
 
@@ -22,8 +20,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> l in listeners.ToArray()) l(arg0); }
     }
 }
@@ -53,7 +49,6 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
         public Type type { get; set; }
-        public bool preserveAspect { get; set; }
         public void SetNativeSize() { }
     }
 
@@ -65,12 +60,10 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public string text { get; set; } = "";
-        public int fontSize { get; set; } = 14;
     }
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
     }
 
     public class Button : Selectable
@@ -82,14 +75,11 @@ namespace UnityEngine.UI
     public class InputField : Selectable
     {
         public class SubmitEvent : UnityEvent<string> { }
-        public class OnChangeEvent : UnityEvent<string> { }
         string value = "";
         public Text textComponent { get; set; }
         /// <summary>The typed text, shown by the field's text component.</summary>
         public string text { get => value; set { this.value = value; if (textComponent != null) textComponent.text = value; } }
-        public int characterLimit { get; set; }
         public SubmitEvent onEndEdit { get; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
     }
 
     public class CanvasScaler : UIBehaviour
