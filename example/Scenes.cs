@@ -160,7 +160,7 @@ public static class Scenes
         gm.Ring_Spawnpositions = new Transform[20];
         for (int i = 0; i < 20; i++)
         {
-            var sp = G("RingSpawn_" + i, ringSpawns).transform;
+            var sp = gm.Ring_Spawnpositions[i] = G("RingSpawn_" + i, ringSpawns).transform;
             sp.position = Around(9 + i * 18, 60 + i % 2 * 50, h + (i % 3 - 1) * 5);
             sp.rotation = Quaternion.Euler(0, -9 - i * 18, 0);
             if (i >= 17) continue;
@@ -198,6 +198,8 @@ public static class Scenes
         var league = G("LeagueBar", mm, typeof(Animator), typeof(AudioSource), typeof(LeagueBar)).GetComponent<LeagueBar>();
         league.LPTexts = Pair("LPText", league);
         Bar("ClassBar", league);
+        league.CircleLeftText = T("CircleLeftText", league.CirclesParent = G("CirclesParent", league));
+        league.CircleRightText = T("CircleRightText", league.CirclesParent);
         var shop = G("UpgradesShop", mm, typeof(AudioSource), typeof(Shop)).GetComponent<Shop>();
         shop.DollarsText = dollars;
         shop.PlayerAirplane = vis.transform;
@@ -228,6 +230,8 @@ public static class Scenes
         rocketShop.Rocket_Preview = Previews("Rocket_Preview", rc, 9);
         G("PreviewRotation", shops, typeof(Animator), typeof(ShopRotation));
         planes.Page_Prices = new[] { 1000, 5000, 15000 };
+        (planes.BuyButtonTexts, planes.BuyButtonTexts2) = (Pair("BuyButtonText", pc), Pair("BuyButtonText2", pc));
+        (rocketShop.BuyButtonTexts, rocketShop.BuyButtonTexts2) = (Pair("BuyButtonText", rc), Pair("BuyButtonText2", rc));
         rocketShop.Page_Prices = new[] { 2000 };
         planes.PlayerAirplane = vis.transform;
         planes.PlayerBodyMeshRenderer = bodies;
@@ -371,10 +375,11 @@ public static class Scenes
         }
 
         Fill();
-        // Scene defaults the scripts rely on: prize, tick, skip and recharge marks start hidden.
+        // Scene defaults the scripts rely on: prize, tick, skip and recharge marks and the days' dollars start hidden.
         foreach (var o in mi.CollectPrizeTexts.Concat(mi.Hooks).Concat(mi.Shinys).Concat(mi.SkipButtons).Concat(mi.RechargeShinys)) o.SetActive(false);
         foreach (var o in mi.RechargeButtons) o.gameObject.SetActive(false);
         foreach (var o in days.GreenFrames) o.enabled = false;
+        foreach (var o in days.Dollars) o.SetActive(false);
     }
 
     #region building helpers

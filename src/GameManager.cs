@@ -1336,11 +1336,11 @@ public class GameManager : MonoBehaviour
                     {
                         RankController.SetTrigger("Plop");
                     }
-                    AirplanesComponents[0].currentRank = rank;
 
                     break;
                 }
             }
+            AirplanesComponents[0].currentRank = rank;
 
             RankTexts[0].text = rank + (rank > 3 ? "th" : (rank == 3 ? "rd" : (rank == 2 ? "nd" : "st")));
             RankTexts[1].text = RankTexts[0].text;

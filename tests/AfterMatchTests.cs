@@ -18,13 +18,15 @@ public class AfterMatchTests
             ("DailyMission1Type", 3), ("DailyMission2Type", 9), ("WeeklyMissionType", 7), ("MonthlyMissionType", 10) }.Concat(more).ToArray();
     }
 
-    /// <summary>Starts a match from the menu and ends it at once with bots 10,000 apart and the player just above bot `rank`.</summary>
+    /// <summary>Starts a match from the menu, puts the player first for a live update, then ends it with bots 10,000 apart and the player just above bot `rank` (below all for 20).</summary>
     static GameManager EndMatchAt(int rank, int matches = 0)
     {
         GameManager game = Play.Fresh(4f, Prefs(matches));
         if (matches > 0) Play.Do("tap Missions OnPointerUp ARROW_BACK", "wait 1");
         Play.Do("tap GameManager OnButtonClicked StartGame", "wait 6");
         Assert.True(game.gameAlive);
+        game.score = 300000;
+        Play.Wait(3.5f);
         for (int i = 1; i < 20; i++) game.AirplanesComponents[i].currentScore = (20 - i) * 10000;
         game.score = (20 - rank) * 10000 + 1;
         game.timer = 0.05f;
@@ -98,6 +100,7 @@ public class AfterMatchTests
     [InlineData(3, 1, 1900, "20", "3. Player")]
     [InlineData(6, 0, 1600, "5", "6. Player")]
     [InlineData(7, 0, 1500, null, "7. Player")]
+    [InlineData(20, 0, 200, null, "20. Player")]
     public void TheRankDecidesStarsExperienceLeaguePointsAndMissions(int rank, int stars, int exp, string lp, string name)
     {
         GameManager game = EndMatchAt(rank);
@@ -106,7 +109,7 @@ public class AfterMatchTests
         Assert.Equal(rank, game.realPlayerRank);
         Assert.Equal(stars, Stars(game));
         Assert.Equal(name, Play.Text("Name_" + (Math.Min(rank, 6) - 1)));
-        Assert.Equal(exp, PlayerPrefs.GetInt("Exp_Revenue"));
+        Assert.Equal((exp, rank), (PlayerPrefs.GetInt("Exp_Revenue"), PlayerPrefs.GetInt("Last_Player_Rank")));
         Assert.Equal(new[] { stars, rank <= 2 ? 1 : 0, rank > 1 ? 1 : 0, rank <= 3 ? 1 : 0 },
             new[] { "DailyMission1_Value", "DailyMission2_Value", "WeeklyMission_Value", "MonthlyMission_Value" }.Select(k => PlayerPrefs.GetInt(k)));
 

@@ -191,6 +191,17 @@ public class MatchTests
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void StartGamePutsTheSeventeenRingsOnSeventeenDifferentSpawnPointsOfTheMap()
+    {
+        GameManager g = Match();
+        Vector3[] spawns = g.Ring_Spawnpositions.Select(s => s.position).ToArray();
+        int[] at = g.Rings.Select(r => Array.FindIndex(spawns, p => (p - r.position).magnitude < 0.01f)).ToArray();
+        Assert.DoesNotContain(-1, at);
+        Assert.Equal(17, at.Distinct().Count());
+        Assert.Equal(20, spawns.Distinct().Count());
+    }
+
     [Theory]
     [InlineData(0)]
     [InlineData(1)]
