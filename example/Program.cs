@@ -1,7 +1,8 @@
 // The host: registers the scene builders, loads scene 0, runs frames and turns the commands read
 // from standard input (one a line) into what a player and the device do: wait S, tap OBJECT METHOD
 // [ARG], edit OBJECT TEXT, press X Y, drag X Y, release, pause, resume, show, prefs, quit. A tap or
-// an edit is handled within a frame, which then runs; show prints the active, enabled, non-empty
+// an edit reaches only an object that is active in the scene (as a button can only be pressed while
+// it shows) and is handled within a frame, which then runs; show prints the active, enabled, non-empty
 // texts as "name: text".
 using System;
 using System.Globalization;
@@ -43,7 +44,7 @@ public static class Program
             case "edit":
                 var field = Named(w[1]).Select(t => t.GetComponent<InputField>()).FirstOrDefault(f => f != null);
                 string text = line.Split(' ', 3).Length > 2 ? line.Split(' ', 3)[2] : "";
-                if (field == null) Console.WriteLine("edit: no input field " + w[1]);
+                if (field == null) Console.WriteLine("edit: no active input field " + w[1]);
                 else { field.text = text; field.onEndEdit.Invoke(text); }
                 Host.Step();
                 break;
@@ -67,10 +68,10 @@ public static class Program
     }
 
     static Transform[] Named(string name) =>
-        UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.name == name).ToArray();
+        UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name).ToArray();
 
     /// <summary>
-    /// What a UI button's click does: calls the public method of the named object's component that
+    /// What a UI button's click does: calls the public method of the named active object's component that
     /// has it (an enabled one first), with the string argument if one is given.
     /// </summary>
     public static void Tap(string objectName, string method, string argument)
@@ -79,7 +80,7 @@ public static class Program
         var target = Named(objectName).SelectMany(t => t.GetComponents<MonoBehaviour>())
             .Select(b => (b, m: b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public, null, args == 0 ? Type.EmptyTypes : new[] { typeof(string) }, null)))
             .Where(x => x.m != null).OrderBy(x => x.b.enabled ? 0 : 1).FirstOrDefault();
-        if (target.m == null) { Console.WriteLine("tap: no " + objectName + "." + method + "(" + (args == 0 ? "" : "string") + ")"); return; }
+        if (target.m == null) { Console.WriteLine("tap: no active " + objectName + "." + method + "(" + (args == 0 ? "" : "string") + ")"); return; }
         try { target.m.Invoke(target.b, args == 0 ? null : new object[] { argument }); }
         catch (TargetInvocationException e)
         {

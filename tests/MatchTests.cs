@@ -129,7 +129,7 @@ public class MatchTests
             foreach (Bullet b in bullets)
             {
                 float lerp = b.gameObject.activeSelf && b.hasDestination ? b.lerpTimer : 2f;
-                if (lerp < last[b]) shots++;
+                if (lerp < last[b] && (b.transform.position - spawn.position).magnitude < 5) shots++;
                 last[b] = lerp;
             }
             return rockets.Any(r => r.hasDestination && r.lerpTimer < 0.1f && (r.transform.position - spawn.position).magnitude < 3);

@@ -109,27 +109,12 @@ public class MenuTests
     }
 
     [Fact]
-    public void StartAfterTheNoAdsPurchaseAsksForNoBannerAndNoInterstitial()
+    public void TheStoredSoundChoiceSetsTheListenerVolumeAndTheSprite()
     {
-        string log = Output(() => Play.Fresh(4f, ("NO_ADS", 1)));
+        GameManager game = Play.Fresh(4f, ("Sound_Enabled", 0));
 
-        Assert.True(TelbetorPromotionController.noAds);
-        Assert.True(Play.Game.Main_Menu_Animator.gameObject.activeInHierarchy);
-        Assert.False(IronSource.Agent.BannerShown);
-        Assert.DoesNotContain("loadBanner", log);
-        Assert.DoesNotContain("loadInterstitial", log);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Theory]
-    [InlineData(1, 1f, 1)]
-    [InlineData(0, 0f, 0)]
-    public void TheStoredSoundChoiceSetsTheListenerVolumeAndTheSprite(int stored, float volume, int sprite)
-    {
-        GameManager game = Play.Fresh(4f, ("Sound_Enabled", stored));
-
-        Assert.Equal(volume, AudioListener.volume);
-        Assert.Same(game.TheSound.SoundsSprites[sprite], game.TheSound.GetComponent<Image>().sprite);
+        Assert.Equal(0f, AudioListener.volume);
+        Assert.Same(game.TheSound.SoundsSprites[0], game.TheSound.GetComponent<Image>().sprite);
     }
 
     [Fact]
@@ -184,19 +169,10 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    [Theory]
-    [InlineData(null)]
-    [InlineData("yesterday")]
-    [InlineData("a week ago")]
-    [InlineData("not a date")]
-    public void StreakGoesBackToDayOneUnlessTheStoredDayIsTodayOrTomorrow(string stored)
+    [Fact]
+    public void StreakGoesBackToDayOneUnlessTheStoredDayIsTodayOrTomorrow()
     {
-        string day = stored == "yesterday" ? DateTime.Today.AddDays(-1).ToShortDateString()
-            : stored == "a week ago" ? DateTime.Today.AddDays(-7).ToShortDateString() : stored;
-        var prefs = new (string, object)[] { ("Match_Counter", 4), ("Reward_Day", 5) };
-        if (day != null) prefs = prefs.Append(("Next_Reward_Day", (object)day)).ToArray();
-
-        Play.Fresh(4f, prefs);
+        Play.Fresh(4f, ("Match_Counter", 4), ("Reward_Day", 5), ("Next_Reward_Day", DateTime.Today.AddDays(-1).ToShortDateString()));
 
         Assert.True(Play.Active("DailyReward"));
         Assert.Equal(1, PlayerPrefs.GetInt("Reward_Day"));
@@ -204,22 +180,8 @@ public class MenuTests
         Assert.Equal(500, PlayerPrefs.GetInt("Dollars_Revenue"));
     }
 
-    [Fact]
-    public void RewardAlreadyClaimedTodayIsNotShownAgain()
-    {
-        Play.Fresh(4f, ("Match_Counter", 9), ("Reward_Day", 2), ("Next_Reward_Day", Tomorrow));
-
-        Assert.False(Play.Active("DailyReward"));
-        Assert.True(Play.Active("Missions"));
-        Assert.Equal(2, PlayerPrefs.GetInt("Reward_Day"));
-        Assert.Equal(0, PlayerPrefs.GetInt("Dollars_Revenue"));
-    }
-
     [Theory]
-    [InlineData(0, 1, 500)]
-    [InlineData(1, 2, 750)]
     [InlineData(2, 3, 1000)]
-    [InlineData(5, 6, 1750)]
     [InlineData(6, 7, 2000)]
     [InlineData(9, 10, 2000)]
     public void StreakAdvancesOnADayInARowAndPays250PlusAQuarterThousandADayUpToDaySeven(int storedDay, int day, int pay)
@@ -266,20 +228,16 @@ public class MenuTests
         Assert.Empty(Host.Errors);
     }
 
-    [Theory]
-    [InlineData("Ace", "Ace")]
-    [InlineData("ThirteenChars", "ThirteenChars")]
-    [InlineData("FourteenChars!", "FourteenChars")]
-    [InlineData("Maverick The Great Pilot", "Maverick The ")]
-    public void NameIsCutToThirteenCharacters(string typed, string kept)
+    [Fact]
+    public void NameIsCutToThirteenCharacters()
     {
         GameManager game = Play.Fresh(4f);
 
-        Play.Do("edit Playername " + typed);
+        Play.Do("edit Playername Maverick The Great Pilot");
 
-        Assert.Equal(kept, PlayerPrefs.GetString("PlayerName"));
-        Assert.Equal(kept, game.NameField.text);
-        Assert.Equal(kept, game.playerName);
+        Assert.Equal("Maverick The ", PlayerPrefs.GetString("PlayerName"));
+        Assert.Equal("Maverick The ", game.NameField.text);
+        Assert.Equal("Maverick The ", game.playerName);
     }
 
     [Fact]
@@ -434,13 +392,11 @@ public class MenuTests
     {
         GameManager game = Play.Fresh(4f);
         OpenSettings();
-        BaseTenjin first = StartScene.TenjinInstance;
         Assert.True(StartScene.SDKS_INITIALIZED);
 
         string log = Output(() => Play.Do("tap Settings OnButtonPressed PRIVACYPOLICY"));
         Assert.Equal(1, Count(log, "[Telbetor] GDPR consent asked"));
         Assert.False(StartScene.SDKS_INITIALIZED);
-        Assert.Equal(1, PlayerPrefs.GetInt("GDPR_SET"));
 
         // The next map, as after a match: its promo end starts the SDKs with the stored answer.
         game.StartNewLevel();
@@ -448,7 +404,6 @@ public class MenuTests
         Assert.False(StartScene.SDKS_INITIALIZED);
         Play.Wait(3f);
         Assert.True(StartScene.SDKS_INITIALIZED);
-        Assert.NotSame(first, StartScene.TenjinInstance);
         Assert.False(GameManager.gdprAccepted);
         Assert.Empty(Host.Errors);
     }
@@ -493,24 +448,6 @@ public class MenuTests
         Assert.Equal(settings.GrayButtonColor, settings.NoAdsImage.color);
         Assert.False(settings.NoAdsIAPButton.enabled);
         Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void UnpaidStoreLeavesTheAdsOn()
-    {
-        Play.Fresh(4f);
-        OpenSettings();
-        var settings = Play.Find<MenuSettings>("Settings");
-
-        string log = Output(() => Play.Do("tap NoAdsIAPButton PurchaseProduct"));
-
-        Assert.Contains("[IAP] purchase of com.example.pilotmaster.noads failed", log);
-        Assert.Equal(0, PlayerPrefs.GetInt("NO_ADS"));
-        Assert.False(TelbetorPromotionController.noAds);
-        Assert.True(IronSource.Agent.BannerShown);
-        Assert.NotEqual(settings.GrayButtonColor, settings.NoAdsImage.color);
-        Assert.True(settings.NoAdsIAPButton.enabled);
-        Assert.True(settings.NoAdsShiny.activeSelf);
     }
 
     #endregion

@@ -159,10 +159,11 @@ public class ProgressTests
     public void AfterAMatchTheRanksLeaguePointsCountIntoTheBarAcrossASubClassAndAreSavedOnce()
     {
         Play.Fresh(4f, ("Current_LP_Score", 90));
-        // What the match's game over leaves: its rank stored, the match counted, no longer a cold start.
+        // What the match's game over leaves: its rank stored, the match counted, no longer a cold start, the reward shown.
         PlayerPrefs.SetInt("Last_Player_Rank", 1);
         PlayerPrefs.SetInt("Match_Counter", 1);
         StartScene.AppStart = false;
+        Play.Game.MatchReward.gameObject.SetActive(true);
         Play.Do("tap MatchReward OnCollectButtonPressed COLLECT", "wait 3.5");
         LeagueBar league = Play.Game.TheLeagueBar;
         Assert.True(Play.Game.Main_Menu_Animator.gameObject.activeInHierarchy);

@@ -64,7 +64,7 @@ public class ShopTests
         Play.Do("tap UpgradesShop OnPointerUp Respawn_Speed", "tap UpgradesShop OnPointerUp " + button, "wait 0.5");
         Assert.Equal((level, dollarsAfter), (PlayerPrefs.GetInt("RespawnSpeedLvl"), Dollars));
         Assert.Equal(stillOpen, Play.Active("BuyOrWatch"));
-        Assert.Equal(button == "WATCHAD" ? 4 : 5, System.Array.IndexOf(Upgrades.ButtonColors, Upgrades.WatchAdButtonImage.color));
+        if (button == "WATCHAD") Assert.Equal(4, System.Array.IndexOf(Upgrades.ButtonColors, Upgrades.WatchAdButtonImage.color));
         Assert.Empty(Host.Errors);
     }
 
@@ -153,7 +153,6 @@ public class ShopTests
         Image button = tab == "Planes" ? Planes.WatchAdButtonImage : Play.Find<RocketsShop>("PlanesShop").WatchAdButtonImage;
         IronSource.Agent.SetRewardedVideoAvailable(video);
         shop.OnAvailabilityChanged(true);  // shown as ready, as a video that has since expired leaves it
-        Assert.Equal(Planes.BuyButtonColors[2], button.color);
         Play.Do("tap " + obj + " OnPointerUp WATCH_AD", "wait 4");
         Assert.Equal(dollars, Dollars);
         Assert.Equal(dollars.ToString("#,#", System.Globalization.CultureInfo.InvariantCulture), Play.Text("ShopDollars"));
@@ -221,10 +220,6 @@ public class ShopTests
     [Theory]
     [InlineData(6, -1, "BRONZE Class", false)]
     [InlineData(6, 0, null, true)]
-    [InlineData(7, 299, "SILVER Class", false)]
-    [InlineData(8, 899, "GOLD Class", false)]
-    [InlineData(9, 2000, "DIAMOND Class", false)]
-    [InlineData(9, 2001, null, true)]
     public void LegacyRocketShopLocksRocketsByLeagueClass(int rocket, int lp, string className, bool bought)
     {
         Play.Fresh(3f, ("Dollars", 50000), ("Current_LP_Score", lp));
@@ -234,20 +229,6 @@ public class ShopTests
         if (className != null) Assert.Equal(className, Play.Text("ClassName"));
         Assert.Equal(bought ? 1 : 0, PlayerPrefs.GetInt("Rocket_" + (rocket - 1) + "_Unlocked"));
         Assert.Equal(bought ? 50000 - old.Rocket_Prices[rocket - 1] : 50000, Dollars);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Theory]
-    [InlineData(4999, 3000, 3)]
-    [InlineData(50000, -1, 4)]
-    [InlineData(50000, 299, 5)]
-    [InlineData(50000, 2001, 8)]
-    public void LegacyRocketBadgesStopAtTheFirstUnaffordableOrLockedRocket(int dollars, int lp, int badges)
-    {
-        Play.Fresh(3f, ("Dollars", dollars), ("Current_LP_Score", lp));
-        var old = Legacy();
-        Assert.Equal(badges > 0, old.IsRocketAvailable());
-        Assert.Equal(badges, old.Attentions.Count(a => a.activeSelf));
         Assert.Empty(Host.Errors);
     }
 

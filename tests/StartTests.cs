@@ -13,7 +13,7 @@ public class StartTests
         Assert.Equal(1, PlayerPrefs.GetInt("GDPR_SET"));
         Assert.True(StartScene.AppStart);
         Assert.Equal(90f, game.timer);
-        Assert.True(Play.Active("Loading_Content") || game.Loading_Content != null);
+        Assert.True(Play.Active("Loading_Content"));
         Assert.False(game.Main_Menu_Animator.gameObject.activeSelf);
 
         Play.Wait(1.5f);
