@@ -86,4 +86,4 @@ public class IronSourceBannerSize
     IronSourceBannerSize(string description) { Description = description; }
 }
 
-public enum IronSourceBannerPosition { TOP = 1, BOTTOM = 2 }
+public enum IronSourceBannerPosition { BOTTOM = 2 }

@@ -2,7 +2,7 @@
 // code: no device here, each haptic is only counted.
 namespace MoreMountains.NiceVibrations
 {
-    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact, RigidImpact, SoftImpact, None }
+    public enum HapticTypes { LightImpact, MediumImpact, HeavyImpact }
 
     public static class MMVibrationManager
     {

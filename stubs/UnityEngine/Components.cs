@@ -12,20 +12,17 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
         public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; }
+        public Material(Material source) { name = source.name; color = source.color; }
     }
 
-    public class Texture : Object { }
     public class Sprite : Object { }
-    public class AudioClip : Object { public float length { get; set; } }
+    public class AudioClip : Object { }
     public class Mesh : Object { public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one); }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component
@@ -65,7 +62,6 @@ namespace UnityEngine
         public bool emitting { get; set; } = true;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public float time { get; set; } = 1f;
         public void Clear() { }
     }
 
@@ -73,25 +69,18 @@ namespace UnityEngine
     {
         public bool isPlaying { get; private set; }
         public bool enableEmission { get; set; } = true;
-        public int playCount { get; private set; }
-        public void Play() { isPlaying = true; playCount++; }
-        public void Play(bool withChildren) => Play();
+        public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => Stop();
-        public void Clear() { }
     }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
         public float spatialBlend { get; set; }
         public int playCount { get; private set; }
-        public void Play() { isPlaying = true; playCount++; }
-        public void Stop() => isPlaying = false;
+        public void Play() => playCount++;
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => playCount++;
     }
 
@@ -122,7 +111,7 @@ namespace UnityEngine
         public void Play(string state)
         {
             if (!clips.TryGetValue(state ?? "", out var clip) || clip.message == null || speed <= 0) return;
-            pending.Add(Host.After(this, clip.length / speed, () => gameObject.SendMessage(clip.message, null, SendMessageOptions.RequireReceiver)));
+            pending.Add(Host.After(this, clip.length / speed, () => gameObject.SendMessage(clip.message)));
         }
 
         internal void PlayDefault() => Play("");
@@ -155,8 +144,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
     }
 
@@ -201,9 +188,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => BoxBounds(center, size);
+        public override Bounds bounds => BoxBounds(Vector3.zero, size);
     }
 
     public class SphereCollider : Collider
@@ -218,14 +204,12 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         public override Bounds bounds => sharedMesh == null ? BoxBounds(Vector3.zero, Vector3.zero) : BoxBounds(sharedMesh.bounds.center, sharedMesh.bounds.size);
     }
 
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
     }
 
     public class Collision
@@ -234,17 +218,11 @@ namespace UnityEngine
         public Rigidbody rigidbody => collider.attachedRigidbody;
         /// <summary>The other body's object: its Rigidbody's object when it has one, else the collider's.</summary>
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
-        public Transform transform => gameObject.transform;
         public ContactPoint[] contacts { get; internal set; }
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     /// <summary>

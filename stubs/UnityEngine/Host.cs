@@ -53,7 +53,6 @@ namespace UnityEngine
             pendingScene = -1; ActiveScene = -1; fixedAccumulator = 0;
             Time.Reset();
             Input.Reset();
-            Screen.SetResolution(750, 1334, false);
             Application.targetFrameRate = -1;
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Application.OpenedURLs.Clear();
@@ -82,7 +81,6 @@ namespace UnityEngine
         public static void Step()
         {
             float dt = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;
-            Time.frameCount++;
             Input.BeginFrame();
             RunStarts();
             fixedAccumulator += dt;
@@ -90,7 +88,6 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 ForEachLive("FixedUpdate");
                 Physics.Simulate();
             }
@@ -110,9 +107,9 @@ namespace UnityEngine
         static void RunStarts()
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.started && mb.live && !mb.destroyed && mb.gameObject.activeInHierarchy)
+                if (!mb.hasStarted && mb.live && !mb.destroyed && mb.gameObject.activeInHierarchy)
                 {
-                    mb.started = true;
+                    mb.hasStarted = true;
                     Message(mb, "Start");
                 }
         }
@@ -120,7 +117,7 @@ namespace UnityEngine
         static void ForEachLive(string method)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.started && mb.live && !mb.destroyed && mb.gameObject.activeInHierarchy) Message(mb, method);
+                if (mb.hasStarted && mb.live && !mb.destroyed && mb.gameObject.activeInHierarchy) Message(mb, method);
         }
 
         #region messages
@@ -241,7 +238,7 @@ namespace UnityEngine
             foreach (GameObject g in ActiveSubtree(go, true).ToList())
                 foreach (Component c in g.components.ToArray())
                 {
-                    if (c is MonoBehaviour mb) { Disable(mb); StopRoutine(mb, null, null); }
+                    if (c is MonoBehaviour mb) { Disable(mb); StopRoutine(mb, null); }
                     else if (c is Animator anim) anim.Rebind();
                 }
         }
@@ -293,7 +290,7 @@ namespace UnityEngine
             {
                 if (mb.awoken) Message(mb, "OnDestroy");
                 behaviours.Remove(mb);
-                StopRoutine(mb, null, null);
+                StopRoutine(mb, null);
                 CancelInvokes(mb, null);
             }
             if (c is Collider col) colliders.Remove(col);
@@ -390,10 +387,10 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopRoutine(MonoBehaviour owner, Coroutine c, IEnumerator e)
+        internal static void StopRoutine(MonoBehaviour owner, Coroutine c)
         {
             foreach (Coroutine r in routines)
-                if (ReferenceEquals(r.owner, owner) && (c == null && e == null || ReferenceEquals(r, c) || ReferenceEquals(r.top, e) || r.stack.Contains(e)))
+                if (ReferenceEquals(r.owner, owner) && (c == null || ReferenceEquals(r, c)))
                     r.done = true;
         }
 
@@ -440,9 +437,7 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; } = 1f / 60f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
-        public static int frameCount { get; internal set; }
-        internal static void Reset() { time = 0; fixedTime = 0; frameCount = 0; deltaTime = 1f / 60f; }
+        internal static void Reset() { time = 0; deltaTime = 1f / 60f; }
     }
 
     /// <summary>Mouse button 0 and position, fed by the host (a touch acts as the mouse).</summary>
@@ -469,12 +464,11 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 750;
-        public static int height { get; private set; } = 1334;
-        public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
+        public static int width { get; } = 750;
+        public static int height { get; } = 1334;
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -524,7 +518,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Values[key] = value;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteAll() => Values.Clear();
         /// <summary>Drops what is in memory and reads the file again, as a new start of the app does.</summary>
         public static void Reload() => values = null;

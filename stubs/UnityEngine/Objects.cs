@@ -19,7 +19,6 @@ namespace UnityEngine
         public int GetInstanceID() => instanceId;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
-        public static implicit operator bool(Object o) => !IsNull(o);
         public static bool operator ==(Object a, Object b)
         {
             bool an = IsNull(a), bn = IsNull(b);
@@ -37,8 +36,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object { var all = Host.FindAll<T>(false); return all.Count > 0 ? all[0] : null; }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
@@ -48,7 +45,6 @@ namespace UnityEngine
         public Transform transform => (Transform)components[0];
         public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
         {
             this.name = name;
@@ -72,8 +68,6 @@ namespace UnityEngine
             if (!was && now) Host.Activated(this);
             else if (was && !now) Host.Deactivated(this);
         }
-
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -138,14 +132,14 @@ namespace UnityEngine
             return default;
         }
 
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName)
         {
             if (!activeInHierarchy) return;
             bool received = false;
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour mb && !mb.destroyed)
-                    received |= value == null ? Host.Message(mb, methodName) : Host.Message(mb, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
+                    received |= Host.Message(mb, methodName);
+            if (!received)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
     }
@@ -156,14 +150,11 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.tag == t;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => gameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component
@@ -179,29 +170,25 @@ namespace UnityEngine
                 Host.EnabledChanged(this);
             }
         }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
     {
-        internal bool awoken, started, live;
+        internal bool awoken, hasStarted, live;
 
         public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => Host.CancelInvokes(this, null);
         public void CancelInvoke(string methodName) => Host.CancelInvokes(this, methodName);
         public bool IsInvoking(string methodName) => Host.IsInvoking(this, methodName);
 
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartRoutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Host.StopRoutine(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => Host.StopRoutine(this, null, routine);
-        public void StopAllCoroutines() => Host.StopRoutine(this, null, null);
+        public void StopCoroutine(Coroutine routine) => Host.StopRoutine(this, routine);
+        public void StopAllCoroutines() => Host.StopRoutine(this, null);
 
     }
 
     public sealed class HideInInspector : Attribute { }
     public sealed class SerializeField : Attribute { }
-    public sealed class Range : Attribute { public Range(float min, float max) { } }
 
     public class Transform : Component, IEnumerable
     {
@@ -230,7 +217,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public int GetSiblingIndex() => parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-        public void SetSiblingIndex(int index) { if (parentTransform == null) return; parentTransform.children.Remove(this); parentTransform.children.Insert(Mathf.Clamp(index, 0, parentTransform.children.Count), this); }
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         public Transform Find(string n)
@@ -246,7 +232,6 @@ namespace UnityEngine
             return t;
         }
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 pos = position; Quaternion rot = rotation;
@@ -273,7 +258,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentTransform == null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -292,11 +276,9 @@ namespace UnityEngine
 
         /// <summary>Moves in the object's own axes (Space.Self).</summary>
         public void Translate(Vector3 translation) => position += rotation * translation;
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         /// <summary>Rotates around the object's own axes (Space.Self).</summary>
         public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Rotate(Vector3 axis, float angle) => localRot = localRot * Quaternion.AngleAxis(angle, axis);
     }
 
     /// <summary>

@@ -5,8 +5,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Purchasing
 {
-    public enum PurchaseFailureReason { PurchasingUnavailable, PaymentDeclined, Unknown }
-
     public class ProductMetadata
     {
         public string isoCurrencyCode { get; }
@@ -16,24 +14,20 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        public string id { get; }
         public ProductMetadata metadata { get; }
-        public Product(string id, ProductMetadata metadata) { this.id = id; this.metadata = metadata; }
+        public Product(string id, ProductMetadata metadata) { this.metadata = metadata; }
     }
 
     public class IAPButton : MonoBehaviour
     {
         public class OnPurchaseCompletedEvent : UnityEvent<Product> { }
-        public class OnPurchaseFailedEvent : UnityEvent<Product> { }
         public string productId;
         public OnPurchaseCompletedEvent onPurchaseComplete = new OnPurchaseCompletedEvent();
-        public OnPurchaseFailedEvent onPurchaseFailed = new OnPurchaseFailedEvent();
 
         /// <summary>What tapping the button does: the store is unpaid, so the purchase fails.</summary>
         public void PurchaseProduct()
         {
-            Debug.Log("[IAP] purchase of " + productId + " failed: " + PurchaseFailureReason.PurchasingUnavailable);
-            onPurchaseFailed.Invoke(new Product(productId, new ProductMetadata(0m, "")));
+            Debug.Log("[IAP] purchase of " + productId + " failed: PurchasingUnavailable");
         }
     }
 }

@@ -6,15 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-        public void AddListener(UnityAction call) => listeners.Add(call);
-        public void Invoke() { foreach (UnityAction l in listeners.ToArray()) l(); }
-    }
 
     public class UnityEvent<T0>
     {
@@ -27,7 +19,6 @@ namespace UnityEngine.Events
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : Behaviour { }
-    public class EventSystem : UIBehaviour { }
 }
 
 namespace UnityEngine.UI
@@ -45,16 +36,13 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
-        public Type type { get; set; }
         public void SetNativeSize() { }
     }
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -68,8 +56,6 @@ namespace UnityEngine.UI
 
     public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class InputField : Selectable
