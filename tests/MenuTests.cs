@@ -412,7 +412,7 @@ public class MenuTests
 
     #region 5. No-ads purchase
 
-    static Product NoAdsProduct => new Product("com.example.pilotmaster.noads", new ProductMetadata(2.99m, "EUR"));
+    static Product NoAdsProduct => new Product(new ProductMetadata(2.99m, "EUR"));
 
     [Fact]
     public void CompletedNoAdsPurchaseRemovesTheAdsOnceAndForTheNextStart()

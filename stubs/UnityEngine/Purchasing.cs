@@ -15,7 +15,7 @@ namespace UnityEngine.Purchasing
     public class Product
     {
         public ProductMetadata metadata { get; }
-        public Product(string id, ProductMetadata metadata) { this.metadata = metadata; }
+        public Product(ProductMetadata metadata) { this.metadata = metadata; }
     }
 
     public class IAPButton : MonoBehaviour
