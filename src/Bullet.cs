@@ -90,16 +90,17 @@ public class Bullet : MonoBehaviour
 				if (dodged)
 				{
 					// Once dodged, the rocket stops lerping and flies straight along its own axis.
-					// Default-oriented meshes point along local up, the others along forward.
+					// Default-oriented meshes point along local up, the others along forward. It
+					// moves 0.65 a frame at the game's 60 frames a second.
 					Vector3 dir = defaultRocket ? Vector3.up : Vector3.forward;
-					mTransform.Translate(dir * 0.65f);
+					mTransform.Translate(dir * 0.65f * 60 * Time.deltaTime);
 				}
 				else
 				{
 					// lerpTimer grows by step / distance, so flight time tracks distance rather
-					// than being fixed. Example: distance 130 at speed 65 advances by
-					// fixedDeltaTime * 0.5 per frame; bullets move 1.25 times faster.
-					mTransform.position = Vector3.Lerp(attackerSpawn.position, destination.position, lerpTimer += Time.fixedDeltaTime * (IsRocket ? SPEED : (SPEED * 1.25f)) / distance);
+					// than being fixed. Example: distance 130 at speed 65 advances by 0.5 per
+					// second, whatever the frame rate; bullets move 1.25 times faster.
+					mTransform.position = Vector3.Lerp(attackerSpawn.position, destination.position, lerpTimer += Time.deltaTime * (IsRocket ? SPEED : (SPEED * 1.25f)) / distance);
 				}
 
 

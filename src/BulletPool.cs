@@ -14,8 +14,8 @@ public class BulletPool : MonoBehaviour
     }
 
 	/// <summary>
-	/// Returns the first inactive bullet. When all are in use, it reuses the one at
-	/// lastBulletIndex, which can cut off a shot still in flight.
+	/// Returns the first inactive bullet. When all are in use, it reuses the next one after
+	/// lastBulletIndex in turn, which can cut off a shot still in flight.
 	/// </summary>
 	internal Bullet GetNext()
 	{
@@ -24,7 +24,7 @@ public class BulletPool : MonoBehaviour
 			if(!b.gameObject.activeInHierarchy)
 			{
                 b.gameObject.SetActive(true);
-                // The index advances only on a free-slot hit and wraps around to 0.
+                // The index advances on every hit and wraps around to 0.
                 lastBulletIndex++;
 				if(lastBulletIndex > bullets.Length - 1)
 				{
@@ -34,6 +34,7 @@ public class BulletPool : MonoBehaviour
 			}
 		}
 
+		lastBulletIndex = (lastBulletIndex + 1) % bullets.Length;
 		bullets[lastBulletIndex].gameObject.SetActive(true);
 
         return bullets[lastBulletIndex];

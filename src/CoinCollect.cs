@@ -91,7 +91,7 @@ public class CoinCollect : MonoBehaviour {
 					timer = 0;
 				}
 			}else{
-				mTransform.localPosition = Vector2.Lerp(finalPosition - pullBack, FinalPositionTransform.localPosition - Vector3.right * 30, Mathf.SmoothStep(0,1, timer += Time.deltaTime / 2));
+				mTransform.localPosition = Vector2.Lerp(finalPosition - pullBack * (1 + childIndex * 0.025f), FinalPositionTransform.localPosition - Vector3.right * 30, Mathf.SmoothStep(0,1, timer += Time.deltaTime / 2));
 				mTransform.localScale -= Vector3.one * (Time.deltaTime * 0.2f);
 				if(timer > 1){
 					// Only every fifth coin bumps the counter and every third plays the sound, so

@@ -534,8 +534,8 @@ public class Control : MonoBehaviour
                 currentDown = true;
                 totalTimeDirection = Random.value * 0.75f + 0.75f;
                 totalPercentageLeft = Random.value * 0.8f + 0.2f;
-                // The pitch goal falls between 0.15 and 35.15 as a fraction of MAX_ROTATION_UP.
-                totalPercentageDown = (Random.value * 35f + 0.15f);
+                // The pitch goal falls between 0.15 and 0.5 as a fraction of MAX_ROTATION_UP.
+                totalPercentageDown = (Random.value * .35f + 0.15f);
                 currentControlled = true;
             }
             currentTimeDirection = 0;
@@ -699,6 +699,7 @@ public class Control : MonoBehaviour
             mShootArea.enabled = false;
         }
         mAirplane.OnGameOver();
+        currentRingBoost = false;
         currentVelocityForwards = 0;
         currentControlled = false;
         currentControllable = false;

@@ -743,8 +743,9 @@ public class GameManager : MonoBehaviour
                 mAudioSource.PlayOneShot(CollectSound);
 
                 // The pending Dollars_Revenue is moved into Dollars and reset to 0, so it is
-                // counted only once. Dollars_Reward accumulates for the coin-collect display.
-                Current_Dollars = PlayerPrefs.GetInt("Dollars", 0);
+                // counted only once. Dollars_Reward accumulates for the coin-collect display, and
+                // the saved Dollars already hold what it held before.
+                Current_Dollars = PlayerPrefs.GetInt("Dollars", 0) - Dollars_Reward;
                 Dollars_Reward += PlayerPrefs.GetInt("Dollars_Revenue", 0);
                 PlayerPrefs.SetInt("Dollars_Revenue", 0);
 
@@ -983,7 +984,7 @@ public class GameManager : MonoBehaviour
         TheMissions.displayedAtGameStart = false;
         
         // Same revenue transfer as for the daily reward: Dollars_Revenue is added once and zeroed.
-        Current_Dollars = PlayerPrefs.GetInt("Dollars", 0);
+        Current_Dollars = PlayerPrefs.GetInt("Dollars", 0) - Dollars_Reward;
         Dollars_Reward += PlayerPrefs.GetInt("Dollars_Revenue", 0);
         PlayerPrefs.SetInt("Dollars_Revenue", 0);
 
@@ -1864,8 +1865,9 @@ public class GameManager : MonoBehaviour
         respawnInTimer = 4f - ((PlayerPrefs.GetInt("RespawnSpeedLvl", 1) * 0.025f) - 0.025f) * 4f;
         currentRespawn = true;
 
-        // The next auto rocket is rescheduled 15 to 24 s after the death.
-        nextAutoRocketTime = timer - (UnityEngine.Random.Range(15, 25));
+        // The next auto rocket is rescheduled 15 to 24 s after the death, except in the very
+        // first match, which has none.
+        nextAutoRocketTime = matchCounter != 0 ? timer - (UnityEngine.Random.Range(15, 25)) : -1000;
 
         dies++;
     }

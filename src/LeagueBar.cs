@@ -130,9 +130,9 @@ public class LeagueBar : MonoBehaviour {
 
         if (lpRevenueAfterGame > 0)
         {
-            // This is the same lift from -1 to 0 as for rank points. It can apply twice when both
-            // a rank and a queued revenue are present.
-            if (currentLPScore == -1)
+            // This is the same lift from -1 to 0 as for rank points, applied once: not again when
+            // a rank was counted.
+            if (currentLPScore == -1 && rank <= 0)
             {
                 finalLPScore += 1;
             }
@@ -284,7 +284,7 @@ public class LeagueBar : MonoBehaviour {
             // The rank is cleared so the same match result is never added again on a later call.
             PlayerPrefs.SetInt("Last_Player_Rank", 0);      // After adding new score we remove player rank so next time we know if we quite in the menu and had biger rank
 
-            CurrentLPText.text = (currentLPScore > 5001) ? currentLPScore.ToString() : (currentLPScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
+            CurrentLPText.text = (currentLPScore >= 5001) ? currentLPScore.ToString() : (currentLPScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
         }
 
 
@@ -378,7 +378,7 @@ public class LeagueBar : MonoBehaviour {
                             SimpleHealthBar.UpdateBar("ClassBar", currentBarValue, currentBarMaxValue);
                         }
 
-						CurrentLPText.text = (showLpScore > 5001) ? showLpScore.ToString() : (showLpScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
+						CurrentLPText.text = (showLpScore >= 5001) ? showLpScore.ToString() : (showLpScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
 
 						if (currentBarValue > currentBarMaxValue) {            // We get overflow so class is upped!
 
@@ -429,7 +429,7 @@ public class LeagueBar : MonoBehaviour {
                             SimpleHealthBar.UpdateBar("ClassBar", currentBarValue, currentBarMaxValue);
                         }
 
-						CurrentLPText.text = (showLpScore > 5001) ? showLpScore.ToString () : (showLpScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
+						CurrentLPText.text = (showLpScore >= 5001) ? showLpScore.ToString () : (showLpScore == -1) ? "0" : currentBarValue + "/" + currentBarMaxValue;
 
 						if (currentLpRevenue <= 0) {
 							break;

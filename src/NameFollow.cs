@@ -65,11 +65,12 @@ public class NameFollow : MonoBehaviour
 
 			mTransform.position = pos;
 
-			// Visibility is polled every 0.2 s instead of every frame, so a label can lag a hidden
-			// plane by up to that long.
+			// Visibility and the ahead-of-player rule are polled every 0.2 s instead of every
+			// frame, so a label can lag a hidden plane by up to that long.
 			if (checkTimer > VISIBLE_CHECK_INTERVALL)
 			{
-				if (!connectedAirplane.VisiblePartRenderer.isVisible)
+				if (!connectedAirplane.VisiblePartRenderer.isVisible
+				    || Vector3.Dot(ConnectedAirplane.position - PlayerTransform.position, PlayerTransform.right) <= 15)
 				{
 					mText.enabled = false;
 					mLevelText.enabled = false;

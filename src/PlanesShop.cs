@@ -1029,9 +1029,10 @@ public class PlanesShop : MonoBehaviour, MyVideoRewardListener {
 	{
 		if (enabled && gameObject.activeInHierarchy) {
 			if (adClosed) {
-				// Stored dollars are read again and the accumulated reward is added, so
-				// Final_Dollars matches storage before the shop refreshes.
-				GameManager.Current_Dollars = PlayerPrefs.GetInt ("Dollars", 0);
+				// Stored dollars, less the accumulated reward they already hold, are read again
+				// and the accumulated reward is added, so Final_Dollars matches storage before the
+				// shop refreshes.
+				GameManager.Current_Dollars = PlayerPrefs.GetInt ("Dollars", 0) - GameManager.Dollars_Reward;
 				GameManager.Dollars_Reward += 5000;
 				GameManager.Final_Dollars = GameManager.Current_Dollars + GameManager.Dollars_Reward;
 				PlayerPrefs.SetInt ("Dollars", GameManager.Final_Dollars);
@@ -1052,7 +1053,7 @@ public class PlanesShop : MonoBehaviour, MyVideoRewardListener {
 		if (enabled && gameObject.activeInHierarchy) {
 			if (rewarded) {
 				// Same reward steps as OnVideoAdRewarded, taken from the close callback.
-				GameManager.Current_Dollars = PlayerPrefs.GetInt ("Dollars", 0);
+				GameManager.Current_Dollars = PlayerPrefs.GetInt ("Dollars", 0) - GameManager.Dollars_Reward;
 				GameManager.Dollars_Reward += 5000;
 				GameManager.Final_Dollars = GameManager.Current_Dollars + GameManager.Dollars_Reward;
 				PlayerPrefs.SetInt ("Dollars", GameManager.Final_Dollars);

@@ -691,10 +691,11 @@ public class RocketsShop : MonoBehaviour, MyVideoRewardListener
         {
             if (adClosed)
             {
-                GameManager.Current_Dollars = PlayerPrefs.GetInt("Dollars", 0);
+                // The saved Dollars already hold the running Dollars_Reward that the coins are
+                // still collecting, so the total is rebuilt from the Dollars before it.
+                GameManager.Current_Dollars = PlayerPrefs.GetInt("Dollars", 0) - GameManager.Dollars_Reward;
 
-                // Each reward adds 5000 to the running Dollars_Reward, and the total is rebuilt
-                // from the saved Dollars plus that reward.
+                // Each reward adds 5000 to the running Dollars_Reward.
                 GameManager.Dollars_Reward += 5000;
 
                 GameManager.Final_Dollars = GameManager.Current_Dollars + GameManager.Dollars_Reward;
@@ -719,7 +720,7 @@ public class RocketsShop : MonoBehaviour, MyVideoRewardListener
         {
             if (rewarded)
             {
-                GameManager.Current_Dollars = PlayerPrefs.GetInt("Dollars", 0);
+                GameManager.Current_Dollars = PlayerPrefs.GetInt("Dollars", 0) - GameManager.Dollars_Reward;
 
                 GameManager.Dollars_Reward += 5000;
 

@@ -150,6 +150,23 @@ public class MatchTests
     }
 
     [Fact]
+    public void AnAutoAimBulletFliesAtItsSpeedOnAPhoneAtThirtyFramesASecondToo()
+    {
+        UnityEngine.Random.InitState(5);
+        GameManager g = Match();
+        Application.targetFrameRate = 30;
+        Transform pl = g.Airplanes[0], bot = g.Airplanes[1], spawn = pl.Find("BulletSpawn");
+        Put(bot, OnCrosshair(60), pl.eulerAngles.y);
+        Play.Do("press 375 700");
+        var bullets = Play.Find<BulletPool>("BulletPool").GetComponentsInChildren<Bullet>(true);
+        Bullet shot = null;
+        Until(() => (shot = bullets.FirstOrDefault(b => b.gameObject.activeSelf && b.hasDestination && b.lerpTimer < 0.1f && (b.transform.position - spawn.position).magnitude < 5)) != null, 2f);
+        float distance = (pl.position - bot.position).magnitude, lerp = shot.lerpTimer, start = Time.time;
+        Play.Wait(0.15f);
+        Assert.InRange((shot.lerpTimer - lerp) / (Time.time - start) / (65 * 1.25f / distance), 0.95f, 1.05f);
+    }
+
+    [Fact]
     public void ASecondMatchAutoRocketIsWarnedAndARollOnceItIsAQuarterAlongDodgesIt()
     {
         UnityEngine.Random.InitState(3);
@@ -227,6 +244,35 @@ public class MatchTests
         Assert.False(ring.gameObject.activeSelf);
         Play.Wait(3.2f);
         Assert.False(flyer.Find("SphereShield").GetComponent<ParticleSystem>().isPlaying);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AGameOverDuringARingBoostStopsThePlane()
+    {
+        UnityEngine.Random.InitState(6);
+        GameManager g = Match();
+        Transform pl = g.Airplanes[0], ring = g.Rings[0];
+        Put(pl, new Vector3(-40, 22.75f, 0), 0);
+        ring.position = new Vector3(-25, 22.75f, 0);
+        Until(() => ring.GetChild(1).gameObject.activeSelf, 3f);
+        g.timer = 0.05f;
+        Play.Wait(0.1f);
+        Assert.False(g.gameAlive);
+        Vector3 at = pl.position;
+        Play.Wait(2f);
+        Assert.Equal(at, pl.position);
+    }
+
+    [Fact]
+    public void AFirstMatchHasNoAutoRocketEvenAfterThePlayerDies()
+    {
+        UnityEngine.Random.InitState(11);
+        GameManager g = Match();
+        Play.Wait(1f);
+        for (int i = 0; i < 3; i++) g.AirplanesComponents[0].OnHit(false, g.AirplanesComponents[1].airplaneName);
+        Assert.True(Play.Active("RespawnPanel"));
+        Assert.Equal(30f, Until(() => g.TargetWarningImageLeft.gameObject.activeSelf || g.TargetWarningImageRight.gameObject.activeSelf, 30f), 0);
         Assert.Empty(Host.Errors);
     }
 

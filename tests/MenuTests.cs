@@ -136,7 +136,8 @@ public class MenuTests
     [Fact]
     public void DailyRewardOnAStreakIsClaimedAndItsCoinsEndOnTheExactTotal()
     {
-        GameManager game = Play.Fresh(4f, ("Match_Counter", 5), ("Dollars", 1000), ("Reward_Day", 3), ("Next_Reward_Day", Today));
+        // The last match's 500 dollars are moved into Dollars at the start, their coins not yet collected.
+        GameManager game = Play.Fresh(4f, ("Match_Counter", 5), ("Dollars", 500), ("Dollars_Revenue", 500), ("Reward_Day", 3), ("Next_Reward_Day", Today));
 
         Assert.True(Play.Active("DailyReward"));
         Assert.Equal(4, PlayerPrefs.GetInt("Reward_Day"));

@@ -49,6 +49,17 @@ public class ProgressTests
     }
 
     [Fact]
+    public void AClaimOnTheMissionsOfAColdStartCountsTheLastMatchsDollarsOnce()
+    {
+        Play.Fresh(4f, Missions(("DailyMission1_Value", 6), ("Match_Counter", 1), ("Dollars", 1000), ("Dollars_Revenue", 500)));
+        Assert.Equal(1500, PlayerPrefs.GetInt("Dollars"));
+        Play.Do("tap Missions OnPointerUp DAILY1", "wait 1", "tap MissionReward OnCollectButtonPressed COLLECT", "wait 12");
+        Assert.Equal(7500, PlayerPrefs.GetInt("Dollars"));
+        Assert.Equal("7,500", Play.Text("Dollars"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void TheFirstVisitSetsTheStarterMissionsWithTheirTimersAndBackReturnsToTheMenu()
     {
         GameManager game = Play.Fresh(4f);

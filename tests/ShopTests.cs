@@ -160,6 +160,24 @@ public class ShopTests
         Assert.Empty(Host.Errors);
     }
 
+    [Theory]
+    [InlineData("Planes")]
+    [InlineData("Rockets")]
+    public void ASecondVideoWhileTheFirstOnesCoinsStillFlyPaysFiveThousandToo(string tab)
+    {
+        Play.Fresh(3f, ("Dollars", 1000));
+        Play.Do("tap GameManager OnButtonClicked Shop", "wait 0.6", "tap GameManager OnButtonClicked " + tab, "wait 0.1");
+        for (int i = 0; i < 2; i++)
+        {
+            IronSource.Agent.SetRewardedVideoAvailable(true);
+            Play.Do("tap PlanesShop OnPointerUp WATCH_AD", "wait 0.5");
+        }
+        Play.Wait(4f);
+        Assert.Equal(11000, Dollars);
+        Assert.Equal("11,000", Play.Text("ShopDollars"));
+        Assert.Empty(Host.Errors);
+    }
+
     [Fact]
     public void WheelPlanePrizeUnlocksAPlaneOnTheFirstPageWithOneThenReturnsToTheWheel()
     {
