@@ -252,7 +252,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
 
             // A minute is added to the remaining time because stored end dates are cut to whole
             // minutes and the periods are one minute short (1439, 10079, 43199 minutes); for
-            // example 1439 min left shows as 24h 0m 0s.
+            // example 1438 min 59 s left shows as 23h 59m 59s.
             TimeSpan sub = nextDailyEnd1.Subtract(DateTime.Now);
             if (nextDailyEnd1 < DateTime.Now)
             {
@@ -261,8 +261,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
             sub = sub.Add(TimeSpan.FromMinutes(1));
             // %h wraps at 24, so days are left out of the daily timers; they always stay under one
             // day.
-            string text = sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
-            TimerTexts[0].text = text;
+            TimerTexts[0].text = sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
 
             sub = nextDailyEnd2.Subtract(DateTime.Now);
             if (nextDailyEnd2 < DateTime.Now)
@@ -270,8 +269,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 daily2Update = true;
             }
             sub = sub.Add(TimeSpan.FromMinutes(1));
-            text = sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
-            TimerTexts[1].text = text;
+            TimerTexts[1].text = sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
 
             sub = nextWeeklyEnd.Subtract(DateTime.Now);
             if (nextWeeklyEnd < DateTime.Now)
@@ -281,8 +279,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
             sub = sub.Add(TimeSpan.FromMinutes(1));
             // Weekly and monthly timers also show days because their periods run over several
             // days.
-            text = sub.ToString(@"%d") + "d " + sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
-            TimerTexts[2].text = text;
+            TimerTexts[2].text = sub.ToString(@"%d") + "d " + sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
 
             sub = nextMonthlyEnd.Subtract(DateTime.Now);
             if (nextMonthlyEnd < DateTime.Now)
@@ -290,8 +287,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 monthlyUpdate = true;
             }
             sub = sub.Add(TimeSpan.FromMinutes(1));
-            text = sub.ToString(@"%d") + "d " + sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
-            TimerTexts[3].text = text;
+            TimerTexts[3].text = sub.ToString(@"%d") + "d " + sub.ToString(@"%h") + "h " + sub.ToString(@"%m") + "m " + sub.ToString(@"%s") + "s";
             
             // Any expired slot is given a new mission with its progress reset, whether or not its
             // prize was claimed.
@@ -325,7 +321,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
         weeklyMaxValue = (weeklyMissionType == 0 ? 300 : (weeklyMissionType == 1 ? 50 : (weeklyMissionType == 2 ? 300 : (weeklyMissionType == 3 ? 70 : (weeklyMissionType == 4 ? 20 : (weeklyMissionType == 5 ? 100 : (weeklyMissionType == 6 ? 850 : (weeklyMissionType == 7 ? 50 : (weeklyMissionType == 8 ? 120 : (weeklyMissionType == 9 ? 25 : (weeklyMissionType == 10 ? 30 : (weeklyMissionType == 11 ? 75 : 0))))))))))));
         monthlyMaxValue = (monthlyMissionType == 0 ? 700 : (monthlyMissionType == 1 ? 120 : (monthlyMissionType == 2 ? 700 : (monthlyMissionType == 3 ? 150 : (monthlyMissionType == 4 ? 50 : (monthlyMissionType == 5 ? 220 : (monthlyMissionType == 6 ? 2000 : (monthlyMissionType == 7 ? 120 : (monthlyMissionType == 8 ? 260 : (monthlyMissionType == 9 ? 60 : (monthlyMissionType == 10 ? 70 : (monthlyMissionType == 11 ? 200 : 0))))))))))));
 
-        bool check = false;
+        bool prizeUnclaimed = false;
         // A finished slot hides its text, bar and skip button, and shows either the collect prompt
         // or, once claimed, the tick and recharge button.
         if (finalUpdate) {
@@ -342,7 +338,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 if (PlayerPrefs.GetInt("Daily1Finished", 0) == 0) {
                     ButtonImages[0].color = ButtonColors[1];
                     CollectPrizeTexts[0].SetActive(true);
-                    check = true;
+                    prizeUnclaimed = true;
                     Shinys[0].SetActive(true);
                 }
                 else
@@ -366,7 +362,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 {
                     ButtonImages[1].color = ButtonColors[1];
                     CollectPrizeTexts[1].SetActive(true);
-                    check = true;
+                    prizeUnclaimed = true;
                     Shinys[1].SetActive(true);
                 }
                 else
@@ -390,7 +386,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 {
                     ButtonImages[2].color = ButtonColors[1];
                     CollectPrizeTexts[2].SetActive(true);
-                    check = true;
+                    prizeUnclaimed = true;
                     Shinys[2].SetActive(true);
                 }
                 else
@@ -414,7 +410,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 {
                     ButtonImages[3].color = ButtonColors[1];
                     CollectPrizeTexts[3].SetActive(true);
-                    check = true;
+                    prizeUnclaimed = true;
                     Shinys[3].SetActive(true);
                 }
                 else
@@ -429,7 +425,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
             // redrawn after the layout changes.
             OnAvailabilityChanged(IronSource.Agent.isRewardedVideoAvailable());
         }
-        return check;
+        return prizeUnclaimed;
     }
 
     /// <summary>
@@ -440,7 +436,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
     private void SetNewMissions(bool daily1, bool daily2, bool weekly, bool monthly, bool firstMissionSet, bool forceChangeMission=false)
     {
         DateTime currentDate = DateTime.Now;
-        int randomNumber;
+        int newMissionType;
 
         if (daily1)
         {
@@ -451,19 +447,17 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 // the loop stops quickly.
                 while (true)
                 {
-                    int oldNumber = oldMissionType;
-                    int newNumber = UnityEngine.Random.Range(0, 12);
-                    randomNumber = newNumber;
-                    if (oldNumber != newNumber)
+                    newMissionType = UnityEngine.Random.Range(0, 12);
+                    if (oldMissionType != newMissionType)
                         break;
                 }
             }
 
             else if (firstMissionSet)
-                randomNumber = 1;
+                newMissionType = 1;
             else
-                randomNumber = UnityEngine.Random.Range(0, 12);
-            PlayerPrefs.SetInt("DailyMission1Type", randomNumber);
+                newMissionType = UnityEngine.Random.Range(0, 12);
+            PlayerPrefs.SetInt("DailyMission1Type", newMissionType);
             PlayerPrefs.SetInt("DailyMission1_Value", 0);
             PlayerPrefs.SetInt("Daily1Finished", 0);
             // The period is one minute less than a day; the countdown adds that minute back for
@@ -485,19 +479,17 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 int oldMissionType = PlayerPrefs.GetInt("DailyMission2Type", 0);
                 while (true)
                 {
-                    int oldNumber = oldMissionType;
-                    int newNumber = UnityEngine.Random.Range(0, 12);
-                    randomNumber = newNumber;
-                    if (oldNumber != newNumber)
+                    newMissionType = UnityEngine.Random.Range(0, 12);
+                    if (oldMissionType != newMissionType)
                         break;
                 }
             }
 
             else if (firstMissionSet)
-                randomNumber = 0;
+                newMissionType = 0;
             else
-                randomNumber = UnityEngine.Random.Range(0, 12);
-            PlayerPrefs.SetInt("DailyMission2Type", randomNumber);
+                newMissionType = UnityEngine.Random.Range(0, 12);
+            PlayerPrefs.SetInt("DailyMission2Type", newMissionType);
             PlayerPrefs.SetInt("DailyMission2_Value", 0);
             PlayerPrefs.SetInt("Daily2Finished", 0);
             nextDailyEnd2 = currentDate.AddMinutes(1439);
@@ -517,19 +509,17 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 int oldMissionType = PlayerPrefs.GetInt("WeeklyMissionType", 0);
                 while (true)
                 {
-                    int oldNumber = oldMissionType;
-                    int newNumber = UnityEngine.Random.Range(0, 12);
-                    randomNumber = newNumber;
-                    if (oldNumber != newNumber)
+                    newMissionType = UnityEngine.Random.Range(0, 12);
+                    if (oldMissionType != newMissionType)
                         break;
                 }
             }
 
             else if (firstMissionSet)
-                randomNumber = 10;
+                newMissionType = 10;
             else
-                randomNumber = UnityEngine.Random.Range(0, 12);
-            PlayerPrefs.SetInt("WeeklyMissionType", randomNumber);
+                newMissionType = UnityEngine.Random.Range(0, 12);
+            PlayerPrefs.SetInt("WeeklyMissionType", newMissionType);
             PlayerPrefs.SetInt("WeeklyMission_Value", 0);
             PlayerPrefs.SetInt("WeeklyFinished", 0);
             // 10079 minutes is one minute less than seven days.
@@ -550,19 +540,17 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 int oldMissionType = PlayerPrefs.GetInt("MonthlyMissionType", 0);
                 while (true)
                 {
-                    int oldNumber = oldMissionType;
-                    int newNumber = UnityEngine.Random.Range(0, 12);
-                    randomNumber = newNumber;
-                    if (oldNumber != newNumber)
+                    newMissionType = UnityEngine.Random.Range(0, 12);
+                    if (oldMissionType != newMissionType)
                         break;
                 }
             }
 
             else if (firstMissionSet)
-                randomNumber = 4;
+                newMissionType = 4;
             else
-                randomNumber = UnityEngine.Random.Range(0, 12);
-            PlayerPrefs.SetInt("MonthlyMissionType", randomNumber);
+                newMissionType = UnityEngine.Random.Range(0, 12);
+            PlayerPrefs.SetInt("MonthlyMissionType", newMissionType);
             PlayerPrefs.SetInt("MonthlyMission_Value", 0);
             PlayerPrefs.SetInt("MonthlyFinished", 0);
             // 43199 minutes is one minute less than 30 days, so the monthly period does not follow
@@ -631,7 +619,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
         if (rechargePressed || skipPressed)
             return;
 
-        bool check = false;
+        bool closeAfterClaim = false;
 
         switch (name)
         {
@@ -679,7 +667,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                     // Outside the after-match flow a claim closes the screen and shows the reward
                     // popup.
                     if (!displayedAfterRank)
-                        check = true;
+                        closeAfterClaim = true;
                 }
                 break;
 
@@ -705,7 +693,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                     exp = 10000;
                     lps = 150;
                     if (!displayedAfterRank)
-                        check = true;
+                        closeAfterClaim = true;
                 }
                 break;
 
@@ -731,7 +719,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                     exp = 20000;
                     lps = 300;
                     if (!displayedAfterRank)
-                        check = true;
+                        closeAfterClaim = true;
                 }
                 break;
 
@@ -757,14 +745,14 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                     exp = 50000;
                     lps = 500;
                     if (!displayedAfterRank)
-                        check = true;
+                        closeAfterClaim = true;
                 }
                 break;
 
             case "SKIP_MISSIONS_1":
-                // check is always false here because a switch case runs alone, so only the
+                // closeAfterClaim is always false here because a switch case runs alone, so only the
                 // back-arrow guard has effect.
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     skipPressed = true;
                     skipButtonNumber = 1;
@@ -772,7 +760,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "SKIP_MISSIONS_2":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     skipPressed = true;
                     skipButtonNumber = 2;
@@ -780,7 +768,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "SKIP_MISSIONS_3":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     skipPressed = true;
                     skipButtonNumber = 3;
@@ -788,7 +776,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "SKIP_MISSIONS_4":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     skipPressed = true;
                     skipButtonNumber = 4;
@@ -796,7 +784,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "RECHARGE_MISSIONS_1":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     rechargePressed = true;
                     rechargeButtonNumber = 1;
@@ -804,7 +792,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "RECHARGE_MISSIONS_2":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     rechargePressed = true;
                     rechargeButtonNumber = 2;
@@ -812,7 +800,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "RECHARGE_MISSIONS_3":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     rechargePressed = true;
                     rechargeButtonNumber = 3;
@@ -820,7 +808,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
 
             case "RECHARGE_MISSIONS_4":
-                if (!backArrowPressed && !check)
+                if (!backArrowPressed && !closeAfterClaim)
                 {
                     rechargePressed = true;
                     rechargeButtonNumber =4;
@@ -831,7 +819,7 @@ public class Missions : MonoBehaviour, MyVideoRewardListener{
                 break;
         }
         // After a claim the screen closes and the ad step below is skipped.
-        if (check)
+        if (closeAfterClaim)
         {
             missionCompleted = true;
             mAnimator.SetTrigger("Hide");

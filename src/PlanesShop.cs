@@ -304,8 +304,8 @@ public class PlanesShop : MonoBehaviour, MyVideoRewardListener {
 
 	/// <summary>
 	/// Counts locked planes that can be bought. With fullCount false, it stops at the first one, so
-	/// the result is 0 or 1. ignoreCoins and the wheel flow both skip the price check. targetPage
-	/// -1 means the current page.
+	/// the result is 0 or 1. ignoreCoins skips the price check, and so does the wheel flow when
+	/// onlyCurrentSite is set. targetPage -1 means the current page.
 	/// </summary>
 	internal int IsPlaneAvailable (bool fullCount, bool onlyCurrentSite, bool refreshLocks, bool ignoreCoins, int targetPage = -1) {
 		if (targetPage == -1) {
