@@ -197,7 +197,7 @@ public class GameManager : MonoBehaviour
     #region Awake
     void Awake()
     {
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
 
         if(aspectRatio > 0.57f)
         {
@@ -263,7 +263,7 @@ public class GameManager : MonoBehaviour
         // Experience needed for a level grows by 300 per level: level 1 needs 500, level 3 needs
         // 1100.
         float neededExp = 500 + (currentLevel-1) * 300;
-        LevelImageBar.fillAmount = (float)currentExp / neededExp;
+        LevelImageBar.fillAmount = currentExp / neededExp;
         LevelProgressText.text = currentExp + "/" + (int)neededExp;
 
         perfectParticles = transform.GetChild(1).GetComponent<ParticleSystem>();
@@ -516,8 +516,8 @@ public class GameManager : MonoBehaviour
 
             // In the last 11 seconds the timer text flips colour once per whole second: red in odd
             // bands, white in even ones. timerCurrentRedColored makes each band act only on its
-            // first frame. The big countdown digits 5 to 1 appear on the white-to-red edges
-            // starting at 6 s.
+            // first frame. The big countdown digits 5 to 1 appear at each colour change
+            // from 6 s down.
             if (timer < 11f)
             {
                 // The timer is clamped to 0 and gameAlive is cleared before OnGameOver, so this
@@ -1236,7 +1236,7 @@ public class GameManager : MonoBehaviour
         Array.Reverse(botFinalScores);
 
         // The top three are kept apart. For example, 3000 and 2900 are within 250, so second
-        // becomes 3400. First is then checked against the new second.
+        // becomes 3500. First is then checked against the new second.
         if (botFinalScores[1] < botFinalScores[2] + 250)
         {
             botFinalScores[1] += 500;
@@ -1247,8 +1247,7 @@ public class GameManager : MonoBehaviour
             botFinalScores[0] += 500;
         }
 
-        // The extra 150 makes first place end on a value off the 50-step grid, above what the
-        // player can tie.
+        // First place gets an extra 150.
         botFinalScores[0] += 150; //Damit 1xgetötter Spieler vor besiegtem 1st Plazierter ist, später von der Platzierung abhängig nach oben "+70" bzw "+40"
     }
     #endregion GenerateBotFinalScores
@@ -1529,8 +1528,8 @@ public class GameManager : MonoBehaviour
 
         int playerRank = 0;
         realPlayerRank = 0;
-        // A selection sort by score, descending. Names and levels are swapped together so each row
-        // stays intact. Ties keep their earlier order, so the player, in slot 0, wins a tie.
+        // Sorted by score, descending. Names and levels are swapped together so each row stays
+        // intact.
         for (int i = 0; i < rankingScores.Length; i++)
         {
             for (int j = i; j < rankingScores.Length; j++)
@@ -1578,21 +1577,21 @@ public class GameManager : MonoBehaviour
         RankText.text = realPlayerRank + (realPlayerRank == 1 ? "st" : (realPlayerRank == 2 ? "nd" : (realPlayerRank == 3 ? "rd" : "th")));
 
         float baseWaitTime = 0.3f;
-        bool contentSet = true;
-        int rank = 0;
+        bool firstRow = true;
+        int lineNumber = 0;
         Chart.SetActive(true);
 
-        foreach (string uiString in rankingNames)
+        foreach (string rankingName in rankingNames)
         {
             // Rows start typing at 0.7 s, then each following row 0.2 s later: 0.9, 1.1 and so on.
             // The player's row is highlighted, capped at row 6.
-            StartCoroutine(AddChartLine(contentSet ? baseWaitTime + 0.4f : (baseWaitTime += 0.2f) + 0.4f, rank, uiString, rankingScores[rank], rankingLevels[rank], rank + 1 == (realPlayerRank <= 6 ? realPlayerRank : 6)));
-            if (contentSet)
+            StartCoroutine(AddChartLine(firstRow ? baseWaitTime + 0.4f : (baseWaitTime += 0.2f) + 0.4f, lineNumber, rankingName, rankingScores[lineNumber], rankingLevels[lineNumber], lineNumber + 1 == (realPlayerRank <= 6 ? realPlayerRank : 6)));
+            if (firstRow)
             {
-                contentSet = false;
+                firstRow = false;
             }
 
-            rank++;
+            lineNumber++;
         }
 
         PlayerPrefs.SetInt("Current_Level_Finished", 1);
@@ -2099,11 +2098,11 @@ public class GameManager : MonoBehaviour
 
         // On matches 0, 2 and 3 the search takes a fixed 5 s and shows that map's tutorial.
         // Otherwise it lasts 3 to 4.5 s.
-        float randomTime = matchCounter == 0 || matchCounter == 2 || matchCounter == 3 ? 5f : UnityEngine.Random.Range(3f, 4.5f);
+        float searchDuration = matchCounter == 0 || matchCounter == 2 || matchCounter == 3 ? 5f : UnityEngine.Random.Range(3f, 4.5f);
 
         // Match 0 or 1 uses tutorial page 0, match 2 uses page 1, and later matches use page 2.
         int tutorialMap = matchCounter <= 1 ? 0 : (matchCounter == 2 ? 1 : 2); //if first "0", if second "1", rest "2"
-        tutorialBreakable = randomTime == 5f;
+        tutorialBreakable = searchDuration == 5f;
         if (tutorialBreakable)
         {
             Tutorial.transform.GetChild(0).gameObject.SetActive(true);
@@ -2126,11 +2125,11 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        float timer = 0f;
+        float elapsed = 0f;
         int points = 1;
 
         // The dots advance every 0.5 s and cycle through two to five dots, then one.
-        while (timer < randomTime)
+        while (elapsed < searchDuration)
         {
             switch (points)
             {
@@ -2155,10 +2154,10 @@ public class GameManager : MonoBehaviour
             }
 
             points++;
-            timer += 0.5f;
+            elapsed += 0.5f;
             yield return new WaitForSeconds(0.5f);
 
-            if (timer >= 5.25f)
+            if (elapsed >= 5.25f)
             {
                 tutorialBreakable = false;
             }
@@ -2179,8 +2178,8 @@ public class GameManager : MonoBehaviour
     IEnumerator ShowLevelProgress()
     {
         currentLevel = PlayerPrefs.GetInt("Current_Level", 1);
-        int levelHelper1 = currentLevel;
-        int levelHelper2 = 0;
+        int reachedLevel = currentLevel;
+        int earnedSpins = 0;
         float currentLevelExp = PlayerPrefs.GetInt("Current_Level_Exp", 0);
         int finaltotalExp = PlayerPrefs.GetInt("Current_Total_Exp", 0); //newtotalexp
         float neededExpToFinishCurrentLevel;
@@ -2207,41 +2206,41 @@ public class GameManager : MonoBehaviour
         ExpTexts[0].text = "+" + revenueExp;
         ExpTexts[1].text = ExpTexts[0].text;
         // With no experience earned, the bar is drawn from saved values and the coroutine ends.
-        bool gickersIstJeck = revenueExp > 0;
-        if (!gickersIstJeck)
+        bool expEarned = revenueExp > 0;
+        if (!expEarned)
         {
             currentLevel = PlayerPrefs.GetInt("Current_Level", 1);
             LevelText.text = "Lv " + currentLevel;
             LevelImageBar.fillAmount = currentLevelExp / (500 + (currentLevel - 1) * 300);
-            LevelProgressText.text = (int)currentLevelExp + "/" + (int)(500 + (currentLevel - 1) * 300);
+            LevelProgressText.text = (int)currentLevelExp + "/" + (500 + (currentLevel - 1) * 300);
             LevelProgress = null;
             yield break;
         }
         // Leftover experience is carried across levels. At level 1 with 0 experience, earning 3000
-        // passes level 1 (500) and level 2 (800), leaving 1700 towards level 3.
+        // passes levels 1 (500), 2 (800) and 3 (1100), leaving 600 towards level 4.
         if (revenueExp >= neededExpToFinishCurrentLevel)
         {
             finalLvl++;
             levelJumps++;
-            levelHelper1++;
+            reachedLevel++;
 
             // A spin is granted on reaching levels 4, 7, 10 and so on.
-            if ((levelHelper1 - 1) % 3 == 0)
-                levelHelper2++;
+            if ((reachedLevel - 1) % 3 == 0)
+                earnedSpins++;
 
             revenueExp -= neededExpToFinishCurrentLevel;
 
             while(revenueExp > 0)
             {
-                neededExpToFinishCurrentLevel = 500 + (levelHelper1 - 1) * 300;
+                neededExpToFinishCurrentLevel = 500 + (reachedLevel - 1) * 300;
                 if (revenueExp >= neededExpToFinishCurrentLevel)
                 {
                     finalLvl++;
                     levelJumps++;
-                    levelHelper1++;
+                    reachedLevel++;
 
-                    if ((levelHelper1 - 1) % 3 == 0)
-                        levelHelper2++;
+                    if ((reachedLevel - 1) % 3 == 0)
+                        earnedSpins++;
 
                     revenueExp -= neededExpToFinishCurrentLevel;
                 }
@@ -2261,13 +2260,13 @@ public class GameManager : MonoBehaviour
         PlayerPrefs.SetInt("Current_Level", finalLvl);
         PlayerPrefs.SetInt("Current_Level_Exp", (int)finalExp);
         // Spins are saved now, using the in-memory count plus the spins earned.
-        PlayerPrefs.SetInt("Available_Spins", availableSpins + levelHelper2);
+        PlayerPrefs.SetInt("Available_Spins", availableSpins + earnedSpins);
 
         // With the menu hidden, the animation is skipped and the bar jumps to the saved values.
         if (!mainMenuHidden)
         {
             LevelBarAnimator.SetTrigger("ScaleUp");
-            if (gickersIstJeck)
+            if (expEarned)
             {
                 ExpAnimator.speed = 0.7f;
                 ExpAnimator.SetTrigger("Show");
@@ -2279,13 +2278,13 @@ public class GameManager : MonoBehaviour
             neededExpToFinishCurrentLevel = 500 + (currentLevel - 1) * 300;
             for (int i = 0; i < levelJumps; i++)
             {
-                for (float j = currentLevelExp; j <= neededExpToFinishCurrentLevel; j += (finaltotalExp / (float)currentTotalExp) * speedMofifier)
+                for (float j = currentLevelExp; j <= neededExpToFinishCurrentLevel; j += (finaltotalExp / currentTotalExp) * speedMofifier)
                 {
-                    float helperFloat = (finaltotalExp / (float)currentTotalExp) * speedMofifier;
-                    currentLevelExp += helperFloat;
-                    currentTotalExp += helperFloat;
+                    float expStep = (finaltotalExp / currentTotalExp) * speedMofifier;
+                    currentLevelExp += expStep;
+                    currentTotalExp += expStep;
                     LevelImageBar.fillAmount = currentLevelExp / neededExpToFinishCurrentLevel;
-                    LevelProgressText.text = (int)currentLevelExp + "/" + (int)(500 + (currentLevel - 1) * 300);
+                    LevelProgressText.text = (int)currentLevelExp + "/" + (500 + (currentLevel - 1) * 300);
                     yield return waitForSeconds;
                 }
 
@@ -2313,18 +2312,18 @@ public class GameManager : MonoBehaviour
                 }
             }
 
-            for (float i = currentLevelExp; i <= finalExp; i += (finaltotalExp / (float)currentTotalExp) * speedMofifier)
+            for (float i = currentLevelExp; i <= finalExp; i += (finaltotalExp / currentTotalExp) * speedMofifier)
             {
-                float helperFloat = (finaltotalExp / (float)currentTotalExp) * speedMofifier;
-                currentLevelExp += helperFloat;
-                currentTotalExp += helperFloat;
+                float expStep = (finaltotalExp / currentTotalExp) * speedMofifier;
+                currentLevelExp += expStep;
+                currentTotalExp += expStep;
                 LevelImageBar.fillAmount = currentLevelExp / neededExpToFinishCurrentLevel;
-                LevelProgressText.text = (int)currentLevelExp + "/" + (int)(500 + (currentLevel - 1) * 300);
+                LevelProgressText.text = (int)currentLevelExp + "/" + (500 + (currentLevel - 1) * 300);
                 yield return waitForSeconds;
             }
             LevelImageBar.fillAmount = finalExp / neededExpToFinishCurrentLevel;
             LevelText.text = "Lv " + currentLevel;
-            LevelProgressText.text = (int)finalExp + "/" + (int)(500 + (currentLevel - 1) * 300);
+            LevelProgressText.text = (int)finalExp + "/" + (500 + (currentLevel - 1) * 300);
 
             LevelBarAnimator.SetTrigger("ScaleDown");
             LevelBarAnimator.SetTrigger("LevelShowCase");
@@ -2340,7 +2339,7 @@ public class GameManager : MonoBehaviour
             currentLevel = PlayerPrefs.GetInt("Current_Level", 1);
             LevelText.text = "Lv " + currentLevel;
             LevelImageBar.fillAmount = PlayerPrefs.GetInt("Current_Level_Exp", 0) / (500f + (currentLevel - 1) * 300);
-            LevelProgressText.text = (int)finalExp + "/" + (int)(500 + (currentLevel - 1) * 300);
+            LevelProgressText.text = (int)finalExp + "/" + (500 + (currentLevel - 1) * 300);
         }
 
         UpdateAvailableSpins(true);
