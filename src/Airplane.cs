@@ -104,7 +104,7 @@ public class Airplane : MonoBehaviour {
 	/// <summary>
 	/// Returns 0 when the hit is absorbed, otherwise the hit count so far.
 	/// </summary>
-	internal int OnHit(bool building, string airplaneName) {
+	internal int OnHit(bool building, string attackerName) {
 		if (isShielded)
 			return 0;	
 		
@@ -154,7 +154,7 @@ public class Airplane : MonoBehaviour {
 				if (mControl.IsPlayer) {
 					mControl.currentControllable = false;
 					mControl.currentControlled = false;
-					TheGameManager.OnPlayerDied (!building ? airplaneName : "yourself");
+					TheGameManager.OnPlayerDied (!building ? attackerName : "yourself");
 					if (!building)
 						TheGameManager.OnPlayerHitByRocket ();
 				} else

@@ -373,55 +373,55 @@ public class Bullet : MonoBehaviour
 				float modelChance = Random.value;
 				// Weighted skin pick: 0 at 60%; 1, 2, 3 and 4 at 6% each; 5 and 6 at 5% each; 7 at
 				// 4%; 8 at 2%.
-				int value = modelChance < 0.6f ? 0 : (modelChance < 0.66f ? 1 : (modelChance < 0.72f ? 2 : (modelChance < 0.78f ? 3 : (modelChance < 0.84f ? 4 : (modelChance < 0.89f ? 5 : (modelChance < 0.94f ? 6 : (modelChance < 0.98f ? 7 : 8)))))));
-				mMeshFilter.sharedMesh = TheGameManager.RocketMeshes[value];
-				mMeshRenderer.sharedMaterial = TheGameManager.RocketMaterials[value];
-                if (value != 0)
+				int rocketModel = modelChance < 0.6f ? 0 : (modelChance < 0.66f ? 1 : (modelChance < 0.72f ? 2 : (modelChance < 0.78f ? 3 : (modelChance < 0.84f ? 4 : (modelChance < 0.89f ? 5 : (modelChance < 0.94f ? 6 : (modelChance < 0.98f ? 7 : 8)))))));
+				mMeshFilter.sharedMesh = TheGameManager.RocketMeshes[rocketModel];
+				mMeshRenderer.sharedMaterial = TheGameManager.RocketMaterials[rocketModel];
+                if (rocketModel != 0)
 				{
 					useSmoke = false;
 					defaultRocket = false;
-					if (value != 4)
+					if (rocketModel != 4)
 					{
 						useRotation = true;
 						leftRotation = Random.value > 0.5f;
-						if (value == 1)
+						if (rocketModel == 1)
 						{
 							useStars = true;
 						}
-						else if (value == 2)
+						else if (rocketModel == 2)
 						{
 							useFootballs = true;
 							rotationSpeed = 350;
 						}
-						else if (value == 3)
+						else if (rocketModel == 3)
 						{
 							useDodgeballs = true;
 							rotationSpeed = 350;
 						}
-						else if (value == 5)
+						else if (rocketModel == 5)
 						{
 							useHamburger = true;
 							useRotation = false;
 						}
-						else if (value == 6)
+						else if (rocketModel == 6)
 						{
 							usePanda = true;
 							useRotation = false;
 						}
-						else if (value == 7)
+						else if (rocketModel == 7)
 						{
 							useOctopus = true;
 							useRotation = false;
 							mMeshTransform.localScale = new Vector3(1.15f, 1.15f, 1.15f);
 						}
-						else if (value == 8)
+						else if (rocketModel == 8)
 						{
 							useRocketX = true;
 							defaultRocket = true;
 							mMeshTransform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
 						}
 					}
-					else if(value == 4)
+					else if(rocketModel == 4)
 					{
 						useHearts = true;
 						useRotation = false;
@@ -518,9 +518,9 @@ public class Bullet : MonoBehaviour
 		{
 			if (other.tag == "Airplane" || other.tag == "Player")
 			{
-				int health = other.GetComponentInParent<Airplane>().OnHit(false, attackerName);
+				int hits = other.GetComponentInParent<Airplane>().OnHit(false, attackerName);
 				// A return value of 3 from OnHit is treated as a shot-down.
-				bool isShotdown = health == 3;
+				bool isShotdown = hits == 3;
 				if (isShotdown)
 				{
 					mBigExplosionSystems.SetActive(true);

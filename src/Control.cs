@@ -36,7 +36,7 @@ public class Control : MonoBehaviour
     internal const float RING_BOOST_INCREASE_TIME = 0;
     internal const float RING_BOOST_DECREASE_TIME = .5f;
     private const int RING_VELOCITY_FORWARDS = 33;
-    internal static float VELOCITY_FORWARDS = 11;
+    internal static float VELOCITY_FORWARDS = DEFAULT_VELOCITY_FORWARDS;
 
     //Land Limits
     private float GROUND_LIMIT;
@@ -168,8 +168,8 @@ public class Control : MonoBehaviour
             // Converts screen pixels into a 720x1280 reference space, so fixed thresholds like the
             // 30-unit swipe hold on any resolution. On a 1080-wide screen the factor is 720 / 1080
             // ≈ 0.667.
-            SCALE_FACTOR_WIDTH = (float)VIEWPORT_WIDTH / Screen.width;
-            SCALE_FACTOR_HEIGHT = (float)VIEWPORT_HEIGHT / Screen.height;
+            SCALE_FACTOR_WIDTH = VIEWPORT_WIDTH / Screen.width;
+            SCALE_FACTOR_HEIGHT = VIEWPORT_HEIGHT / Screen.height;
             mAirplane.enabled = true;
             mAnimator = GetComponent<Animator>();
             mAnimator.Rebind();
@@ -367,23 +367,23 @@ public class Control : MonoBehaviour
 
         // A horizontal drag is amplified by 4 and clamped to ±150. For example, a 20-unit drag
         // gives 80.
-        float direction1 = currentTouchPosition.x - lastTouchPosition.x;
-        direction1 *= 4;
-        if (direction1 > MAX_CROSSHAIR_RIGHT) {
-            direction1 = MAX_CROSSHAIR_RIGHT;
-        } else if (direction1 < MAX_CROSSHAIR_LEFT) {
-            direction1 = MAX_CROSSHAIR_LEFT;
+        float intensityX = currentTouchPosition.x - lastTouchPosition.x;
+        intensityX *= 4;
+        if (intensityX > MAX_CROSSHAIR_RIGHT) {
+            intensityX = MAX_CROSSHAIR_RIGHT;
+        } else if (intensityX < MAX_CROSSHAIR_LEFT) {
+            intensityX = MAX_CROSSHAIR_LEFT;
         }
 
         // A vertical drag is amplified by 5 and inverted, so dragging up pitches down. It is
         // clamped to ±125.
-        float direction2 = currentTouchPosition.y - lastTouchPosition.y;
-        direction2 *= 5;
-        direction2 *= -1;
-        if (direction2 > 125) {
-            direction2 = 125;
-        } else if (direction2 < -125) {
-            direction2 = -125;
+        float intensityY = currentTouchPosition.y - lastTouchPosition.y;
+        intensityY *= 5;
+        intensityY *= -1;
+        if (intensityY > 125) {
+            intensityY = 125;
+        } else if (intensityY < -125) {
+            intensityY = -125;
         }
 
 
@@ -404,14 +404,14 @@ public class Control : MonoBehaviour
             possibleRotationZ += 360;
         }
 
-        // The rate scales with both the remaining room and the drag. Room 35 and direction 80 give
+        // The rate scales with both the remaining room and the drag. Room 35 and drag 80 give
         // 280 degrees per second before deltaTime.
-        float rotationAmount = (possibleRotation / 10) * direction1;
+        float rotationAmount = (possibleRotation / 10) * intensityX;
         if (goingLeft && (currentRotationX + rotationAmount > MAX_ROTATION_LEFT)) {
             rotationAmount = MAX_ROTATION_LEFT - currentRotationX;
         }
 
-        float rotationAmountZ = (possibleRotationZ / 10) * direction2;
+        float rotationAmountZ = (possibleRotationZ / 10) * intensityY;
         if (goingDown && (currentRotationZ + rotationAmountZ > MAX_ROTATION_DOWN)) {
             rotationAmountZ = MAX_ROTATION_DOWN - currentRotationZ;
         }
@@ -440,7 +440,7 @@ public class Control : MonoBehaviour
 
         mTransform.rotation = Quaternion.Euler(currentRotation);
         if (IsPlayer) {
-            CalculateCrosshairPosition(goingLeft, !goingDown, direction1, direction2);
+            CalculateCrosshairPosition(goingLeft, !goingDown, intensityX, intensityY);
         }
 
         if (!currentRingBoost) {
@@ -457,14 +457,14 @@ public class Control : MonoBehaviour
 
         // Height is clamped to the map's ground and roof only while a limit is being touched.
         if (currentHitGround || currentHitRoof) {   //Ensure that its grounded
-            Vector3 currentPosition = mTransform.position;
-            if (currentPosition.y < GROUND_LIMIT) {
-                currentPosition.y = GROUND_LIMIT;
+            Vector3 planePosition = mTransform.position;
+            if (planePosition.y < GROUND_LIMIT) {
+                planePosition.y = GROUND_LIMIT;
             }
-            if (currentPosition.y > ROOF_LIMIT) {
-                currentPosition.y = ROOF_LIMIT;
+            if (planePosition.y > ROOF_LIMIT) {
+                planePosition.y = ROOF_LIMIT;
             }
-            mTransform.position = currentPosition;
+            mTransform.position = planePosition;
         }
 
         // rampGroundCollider must be set whenever a ramp flag is on. The plane may not go below
@@ -480,16 +480,16 @@ public class Control : MonoBehaviour
     private void CalculateCrosshairPosition(bool moveLeft, bool moveDown, float intensityX, float intensityY) {
         float currentCrosshairXPosition = CrosshairTransform.anchoredPosition.x;
         float currentCrosshairYPosition = CrosshairTransform.anchoredPosition.y;
-        float direction = moveLeft ? (currentCrosshairXPosition > 0 ? currentCrosshairXPosition + Mathf.Abs(MAX_CROSSHAIR_LEFT) : Mathf.Abs(MAX_CROSSHAIR_LEFT) - Mathf.Abs(currentCrosshairXPosition))
+        float roomX = moveLeft ? (currentCrosshairXPosition > 0 ? currentCrosshairXPosition + Mathf.Abs(MAX_CROSSHAIR_LEFT) : Mathf.Abs(MAX_CROSSHAIR_LEFT) - Mathf.Abs(currentCrosshairXPosition))
             : currentCrosshairXPosition > 0 ? MAX_CROSSHAIR_RIGHT - currentCrosshairXPosition : Mathf.Abs(currentCrosshairXPosition) + MAX_CROSSHAIR_RIGHT;
-        float direction2 = moveDown ? (currentCrosshairYPosition > 0 ? currentCrosshairYPosition + Mathf.Abs(MAX_CROSSHAIR_BELOW) : Mathf.Abs(MAX_CROSSHAIR_BELOW) - Mathf.Abs(currentCrosshairYPosition))
+        float roomY = moveDown ? (currentCrosshairYPosition > 0 ? currentCrosshairYPosition + Mathf.Abs(MAX_CROSSHAIR_BELOW) : Mathf.Abs(MAX_CROSSHAIR_BELOW) - Mathf.Abs(currentCrosshairYPosition))
             : currentCrosshairYPosition > 0 ? MAX_CROSSHAIR_TOP - currentCrosshairYPosition : Mathf.Abs(currentCrosshairYPosition) + MAX_CROSSHAIR_TOP;
         // Crosshair movement scales with the remaining room toward its edge, so it slows as it
         // nears the limit.
-        float amountToMove = (direction * intensityX) * (Time.deltaTime / 16);
-        float amountToMove2 = (direction2 * intensityY) * (Time.deltaTime / 14);
-        currentPosition.x += amountToMove;
-        currentPosition.y += amountToMove2 * -1;
+        float amountToMoveX = (roomX * intensityX) * (Time.deltaTime / 16);
+        float amountToMoveY = (roomY * intensityY) * (Time.deltaTime / 14);
+        currentPosition.x += amountToMoveX;
+        currentPosition.y += amountToMoveY * -1;
         if (!mAim.targetAssistanceActive) {
             CrosshairTransform.anchoredPosition = Vector2.SmoothDamp(CrosshairTransform.anchoredPosition, currentPosition, ref crossHairVelocityRef, .1f);
         }
