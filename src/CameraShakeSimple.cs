@@ -74,8 +74,8 @@ public class CameraShakeSimple : MonoBehaviour
             float y = 0;
             if (up)
             {
-                // Downward steps happen every second tick while upward steps happen every tick, so
-                // over a shake the vertical offsets do not cancel the way the x offsets do.
+                // Every three ticks make one pause, one downward and one upward step, so the y
+                // offsets cancel out over each cycle of three ticks.
                 if (counter < 1)
                 {
                     ++counter;

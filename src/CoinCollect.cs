@@ -27,7 +27,7 @@ public class CoinCollect : MonoBehaviour {
 	private bool finishPositioning;
 	private bool finishPullBack;
 	private bool started = true;
-	private bool started1;
+	private bool pullBackStarted;
 	private bool startCalled;
 
 	private void Start(){
@@ -47,7 +47,7 @@ public class CoinCollect : MonoBehaviour {
 			fullSized = false;
 			finishPositioning = false;
 			finishPullBack = false;
-			started1 = false;
+			pullBackStarted = false;
 			started = true;
 			timer = 0;
 			finalUpdateDone = false;
@@ -75,10 +75,10 @@ public class CoinCollect : MonoBehaviour {
 				}
 			}else if(!finishPullBack){
 				timer += Time.deltaTime;
-				if(!started1){
-					// Stagger: coin 10 waits 0.5s before pulling back.
+				if(!pullBackStarted){
+					// Stagger: coin 10 waits 0.25s before pulling back.
 					if(timer > childIndex * 0.05f){
-						started1 = true;
+						pullBackStarted = true;
 						timer = 0;
 					}else{
 						return;

@@ -65,7 +65,7 @@ public class OldRockets : MonoBehaviour
 		
 		// Fixed at 9 tiles; the pages under pagesParent must hold exactly 9 children in total or
 		// the fill loop below overruns or leaves nulls.
-		TileBackgrounds = new Image[9];
+		TileBackgrounds = new Image[ROCKET_COUNT];
 		
 		TileFrames = new Image[TileBackgrounds.Length];
 		
@@ -114,7 +114,7 @@ public class OldRockets : MonoBehaviour
         pagesParent.localPosition =
             new Vector2(currentActivePageIndex * -750, 0);
 
-        for (int i = 0; i < 9; i++)
+        for (int i = 0; i < ROCKET_COUNT; i++)
         {
             bool archieved =
                 PlayerPrefs.GetInt("Rocket_" + i + "_Unlocked", 0) == 1;
@@ -177,7 +177,7 @@ public class OldRockets : MonoBehaviour
         }
 
         // Starts at 1 since rocket 0 is treated as owned; Attentions and Shinys are indexed i - 1.
-        for (int i = 1; i < 9; i++)
+        for (int i = 1; i < ROCKET_COUNT; i++)
         {
             bool archieved = (PlayerPrefs.GetInt("Rocket_" + i + "_Unlocked", 0) == 1);
 
@@ -445,8 +445,8 @@ public class OldRockets : MonoBehaviour
         {
             if (!currentPageSwitching)
             {
-                // Only page index 0 passes this test, which matches PAGE_COUNT of 1.
-                if ((currentActivePageIndex + 1) <= 0)
+                // With PAGE_COUNT of 1 no page index passes this test.
+                if ((currentActivePageIndex + 1) <= PAGE_COUNT - 1)
                 {
                     currentPageSwitching = true;
                     GameManager.DoHaptic(HapticTypes.LightImpact);

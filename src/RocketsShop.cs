@@ -103,8 +103,8 @@ public class RocketsShop : MonoBehaviour, MyVideoRewardListener
 
     private void OnEnable()
     {
-        // currentSwitchedToShop is only true on the first enable; it is cleared below, so later
-        // enables just reset touch state.
+        // GameManager sets currentSwitchedToShop each time the shop or its Rockets tab opens; it is
+        // cleared below, so other enables just reset touch state.
         if (this.currentSwitchedToShop)
         {
             // On the first enable Start has not yet run, so dollars and ad state are filled by
@@ -622,7 +622,7 @@ public class RocketsShop : MonoBehaviour, MyVideoRewardListener
         if (unlockableCount > 1)
         {
             float waitTime = 0.03f; int oldTileNumber = -1; int randomTile = -1;
-            // Eighteen highlight steps, each wait 0.01 s longer, starting at 0.04 s: about 1.7 s
+            // Eighteen highlight steps, each wait 0.01 s longer, starting at 0.04 s: about 2.25 s
             // of slowing spin.
             for (int i = 0; i < RocketsShop.ROCKET_COUNT * 2; ++i)
             {
